@@ -1,0 +1,18 @@
+using UnityEngine;
+using System;
+#pragma warning disable 649
+
+/// <summary>
+/// Maps decoration ids to prefab paths.
+/// </summary>
+[Serializable]
+public sealed class Decorations
+{
+    public sKeyValuePair<int, string>[] decorationPrefabPaths;
+    public static Decorations Load()
+    {
+		string file = "Game/Decorations.txt";
+		Decorations DecorationsRef = ResourceManager.DeserializeFromTextFile<Decorations>(file);
+        return DecorationsRef;
+    }
+}

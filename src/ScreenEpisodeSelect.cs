@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public sealed class ScreenEpisodeSelect : ScreenBase
+{
+	void Start()
+	{
+    }
+    
+    void Update()
+    {
+    }
+}

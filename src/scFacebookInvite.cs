@@ -1,0 +1,34 @@
+using UnityEngine;
+using TX_SCWAnimation;
+using TX_SelfLibraries;
+using TX_SCWSuperClasses;
+
+//*************************************
+//
+//	Spooky Corporate Warfare
+//
+//	scFacebookInvite - a class for Facebook Invite panel
+//
+//*************************************
+
+public class scFacebookInvite : MonoBehaviour {
+	//************************************
+	// Variables
+	//
+	//	Type	Name	Description
+	//	GameObject	goFriendReference	reference GameObject is used in here
+
+    public GameObject goFriendReference;	//reference GameObject is used in here
+    //
+    //************************************
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
