@@ -220,7 +220,7 @@ public sealed class BuyGoldPopup : MonoBehaviour
 		SendMessageUpwards("OnBuyGoldPopupClosed", gameObject, UnityEngine.SendMessageOptions.DontRequireReceiver);
 		if(bResult == false)
 		{
-			SendMessageUpwards("OnBuyGoldPopupCanceled", gameObject, UnityEngine.SendMessageOptions.DontRequireReceiver);
+			SendMessageUpwards("OnBuyGoldPopupCancelled", gameObject, UnityEngine.SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -110,7 +110,7 @@ public class CameraController : MonoBehaviour
         return zzoom * -1;
     }
 
-    public void StartPan(PanTarget target, bool animate)
+    public void StartPan(PanTarget target, bool animate = false)
     {
         CurrentTarget = target;
         NextCamPos = GetPanTargetPos(CurrentTarget);

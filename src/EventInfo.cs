@@ -80,8 +80,8 @@ public sealed class EventInfo : MonoBehaviour
 
     private void OnEventStateChanged(EventManager.EventState state)
     {
-        // Relies on enum order: ExpiredEvent and every later state stop the countdown updates.
-        if (state >= EventManager.EventState.ExpiredEvent)
+        // Relies on enum order: Finished and every later state stop the countdown updates.
+        if (state >= EventManager.EventState.Finished)
         {
             EventManager.GetInstance().EventTimer.TimeUpdate -= OnEventTimerUpdated;
         }

@@ -130,7 +130,7 @@ public sealed class EventScreenLevelSelect : ScreenBase, IScreenLevelSelect
 
       // The tutorial opens on its own only when it has not been completed and the event has not
       // expired.
-      if (!EventManager.GetInstance().HasTutorial() && EventManager.GetInstance().State < EventManager.EventState.ExpiredEvent )
+      if (!EventManager.GetInstance().HasTutorial() && EventManager.GetInstance().State < EventManager.EventState.Finished )
         ActionShowTutorial();
 
       OnEventStateChanged(EventManager.GetInstance().State);

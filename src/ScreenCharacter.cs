@@ -1,6 +1,4 @@
 using UnityEngine;
-using com.zalsatec.renvario;
-using com.ootii.Messages;
 
 /// <summary>
 /// Character picker: a scrolling strip of preview panels, one per non-dev character, plus a 3D

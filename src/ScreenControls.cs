@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.zalsatec.renvario;
 
 /// <summary>
 /// Options screen for choosing D-pad or slide controls, the D-pad side, and whether the on-screen

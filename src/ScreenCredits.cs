@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.zalsatec.renvario;
 
 /// <summary>
 /// Scrolls the credits text upward on its own; dragging pauses the auto-scroll for _scrolldelay

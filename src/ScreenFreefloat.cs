@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.zalsatec.renvario;
 
 /// <summary>
 /// Shown after a run: displays the results and lets the player pan the camera over the level.

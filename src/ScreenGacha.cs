@@ -556,7 +556,7 @@ public sealed class ScreenGacha : ScreenBase
 	{
 		// Once an event has expired or been cleaned, leftover event tokens are converted through
 		// Inventory.
-		if(state == EventManager.EventState.Expired || state == EventManager.EventState.Cleaned)
+		if(state == EventManager.EventState.Finished || state == EventManager.EventState.Cleaned)
         {
 			GameObject.Find("/Inventory").GetComponent<Inventory>().ConvertEventTokens();
 		}

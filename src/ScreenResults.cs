@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using MysteryBox;
+using static MysteryBox;
 
 /// <summary>
 /// Results screen shown after a level. SetStats fills the panels; Update then runs the score

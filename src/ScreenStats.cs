@@ -1,5 +1,5 @@
 using UnityEngine;
-using MysteryBox;
+using static MysteryBox;
 
 /// <summary>
 /// Lists the charms that unlock a cave or a skin, one container each, in a grid.

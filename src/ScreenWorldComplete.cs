@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using SelneVo;
 
 public sealed class ScreenWorldComplete : ScreenBase
 {

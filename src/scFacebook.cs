@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TX_SCWAnimation;
-using TX_SelfLibraries;
-using TX_SCWSuperClasses;
 using Prime31;
 
 //*************************************

@@ -1,7 +1,4 @@
 using UnityEngine;
-using TX_SCWAnimation;
-using TX_SelfLibraries;
-using TX_SCWSuperClasses;
 
 //*************************************
 //

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Parse;
 using System.Collections.Generic;
-using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using System.Collections;
 
@@ -69,18 +68,17 @@ public sealed class scParse : MonoBehaviour
 			sABTesting = PlayerPrefs.GetString("PsAB");
 			scVars.sABTesting = sABTesting;
 			
-			// Nothing is sent until the first one-second wait has passed. While scNetConnetced
-			// reports no connection the loop only waits, and the four queries are sent once the
-			// state turns true, after which the loop ends.
+			// While scNetConnetced reports no connection the loop only waits, and the four queries
+			// are sent once the state turns true, after which the loop ends.
 			while (false == scNetConnetced.GetState())
 			{
 				yield return new WaitForSeconds(1f);
-				
-				ParseQueryShop();
-				ParseQueryTuning();
-				ParseQueryNotify();
-				ParseQueryPromo();
 			}
+				
+			ParseQueryShop();
+			ParseQueryTuning();
+			ParseQueryNotify();
+			ParseQueryPromo();
 		}
 		yield break;
 	}
