@@ -64,7 +64,9 @@ namespace StandIn
         }
 
         /// <summary>Loads a registered scene at once (the start loads scene 0 this way).</summary>
-        public static void LoadScene(object scene)
+        public static void LoadScene(object scene) { MainThread.Run(() => LoadSceneBody(scene)); }
+
+        static void LoadSceneBody(object scene)
         {
             foreach (GameObject go in _roots.ToList())
                 if (!go._keepOnLoad) DestroyNow(go);
@@ -309,7 +311,9 @@ namespace StandIn
 
         #region Frame loop
         /// <summary>Runs one frame: Start, Update, Invoke, coroutines, LateUpdate, then destroys and scene loads.</summary>
-        public static void Frame()
+        public static void Frame() { MainThread.Run(FrameBody); }
+
+        static void FrameBody()
         {
             Time.Advance(FrameTime);
             Input.BeginFrame();
@@ -354,7 +358,7 @@ namespace StandIn
                 object scene = _pendingScene;
                 AsyncOperation op = _pendingOperation;
                 _pendingScene = null;
-                LoadScene(scene);
+                LoadSceneBody(scene);
                 op.isDone = true;
                 op.progress = 1f;
             }
@@ -503,5 +507,37 @@ namespace StandIn
             return value;
         }
         #endregion
+    }
+
+    /// <summary>The game's thread: frames run as tasks on it, so task continuations that the game's code makes
+    /// (ContinueWith) come back to it, between frames, as they would to the engine's main thread.</summary>
+    sealed class MainThread : System.Threading.Tasks.TaskScheduler
+    {
+        static readonly MainThread _instance = new MainThread();
+        readonly Queue<System.Threading.Tasks.Task> _queue = new Queue<System.Threading.Tasks.Task>();
+
+        public static void Run(Action body)
+        {
+            if (Current == _instance) { body(); return; }
+            var task = new System.Threading.Tasks.Task(body);
+            task.Start(_instance);
+            _instance.Drain(task);
+            if (task.Exception != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(task.Exception.InnerException).Throw();
+        }
+
+        void Drain(System.Threading.Tasks.Task own)
+        {
+            while (true)
+            {
+                System.Threading.Tasks.Task next;
+                lock (_queue) { if (_queue.Count == 0) return; next = _queue.Dequeue(); }
+                TryExecuteTask(next);
+                if (next != own && next.Exception != null) Engine.LogError(next.Exception.InnerException);
+            }
+        }
+
+        protected override void QueueTask(System.Threading.Tasks.Task task) { lock (_queue) _queue.Enqueue(task); }
+        protected override bool TryExecuteTaskInline(System.Threading.Tasks.Task task, bool queued) { return false; }
+        protected override IEnumerable<System.Threading.Tasks.Task> GetScheduledTasks() { lock (_queue) return _queue.ToArray(); }
     }
 }
