@@ -101,6 +101,7 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
         public void SetColor(string property, Color value) { color = value; }
         public void SetFloat(string property, float value) { }
+        public void SetTexture(string property, Texture value) { mainTexture = value; }
     }
     public partial class Sprite : Object { }
     public partial class Mesh : Object { }

@@ -426,23 +426,15 @@ namespace StandIn
                 copy.name = original.name;
                 return copy;
             }
-            GameObject made;
             var map = new Dictionary<object, object>();
-            if (source._viewPath != null)
-                made = View.Build(source._viewPath, false);
-            else
-            {
-                made = CloneTree(source, map);
-                foreach (var pair in map.ToList())
-                    if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
-            }
+            GameObject made = CloneTree(source, map);
+            foreach (var pair in map.ToList())
+                if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
             made.name = source.name + "(Clone)";
             if (position.HasValue) made.transform.localPosition = position.Value;
             if (rotation.HasValue) made.transform.localRotation = rotation.Value;
             Attach(made);
-            if (original is Component comp)
-                return source._viewPath != null ? made.GetComponent(comp.GetType()) : (Component)map[comp];
-            return made;
+            return original is Component comp ? (Object)map[comp] : made;
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<object, object> map)

@@ -67,7 +67,6 @@ namespace UnityEngine
         internal bool _isAsset;
         internal bool _keepOnLoad;
         internal bool _isRoot;
-        internal string _viewPath;
 
         public string tag = "Untagged";
         public int layer;

@@ -25,7 +25,6 @@ namespace StandIn
             var pending = new List<KeyValuePair<Component, JsonData>>();
             GameObject root = BuildNode(node, Path.GetFileName(path), pending, path);
             root._isAsset = asset;
-            if (asset) root._viewPath = path;
             foreach (var p in pending)
             {
                 if (p.Value != null)
