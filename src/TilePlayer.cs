@@ -408,7 +408,7 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 	
 	private void ResolveVirtualDpadInput()
 	{ 
-		if(controller.Controls == GameController.ControlsConfiguration.ARROWS)
+		if(controller.Controls == GameController.ControlsConfiguration.DPAD)
 		{
 			SetInputAxis(controller.GetDpadState());
 		}

@@ -70,7 +70,7 @@ public sealed class TutorialGrab : TutorialOverlay
 				Slide.SetDirection(Vector2.right);
 				Dpad.SetDirection(Vector2.right);
 			
-				if( GameController.GetInstance().Controls == MoveControls.CONTROL_DPAD )
+				if( GameController.GetInstance().Controls == GameController.ControlsConfiguration.DPAD )
 				{
 					Dpad.Show();
 					Slide.Hide();
@@ -96,7 +96,7 @@ public sealed class TutorialGrab : TutorialOverlay
 				Slide.SetDirection(-Vector2.right);
 				Dpad.SetDirection(-Vector2.right);
 			
-				if( GameController.GetInstance().Controls == MoveControls.CONTROL_DPAD )
+				if( GameController.GetInstance().Controls == GameController.ControlsConfiguration.DPAD )
 				{
 					Dpad.Show();
 					Slide.Hide();

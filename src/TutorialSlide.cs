@@ -61,7 +61,7 @@ public sealed class TutorialSlide : TutorialOverlay
 				Dpad.SetDirection(currentDirection);
 				Slide.SetDirection(currentDirection);
 				// Only the overlay for the current control scheme is shown.
-				if( GameController.GetInstance().Controls == MoveControls.CONTROL_DPAD )
+				if( GameController.GetInstance().Controls == GameController.ControlsConfiguration.DPAD )
 				{
 					Dpad.Show();
 				}

@@ -1827,7 +1827,7 @@ public class UIController : FiniteStateMachine<UIController.State> {
             hud = HUDScreen.GetComponent<ScreenHUD>();
         }
 
-        if (config == GameController.ControlsConfiguration.VirtualDPad) {
+        if (config == GameController.ControlsConfiguration.DPAD) {
             if(null != tutorialOverlay) {
                 tutorialOverlay.SetupForVirtualDPadControls(dpadOnLeft);
             }
