@@ -1,0 +1,50 @@
+using UnityEngine;
+
+/// <summary>
+/// One level: its map (rows of tile symbols, top row first, see TileTypes), time limit,
+/// diamonds needed to open the exit, the scores that earn each star and its tutorials. Loaded
+/// from Game/Levels/&lt;name&gt;.txt. The best stars and high score of a level are kept in
+/// PlayerPrefs under its name.
+/// </summary>
+public sealed class Level
+{
+    public string name = string.Empty;
+    public string tutorial = string.Empty;
+    public string tutorialOverlay = string.Empty;
+    public int timeToComplete = 60;
+    public int diamondsToComplete = 0;
+    public int star1Threshold = 0;
+    public int star2Threshold = 0;
+    public int star3Threshold = 0;
+    public string[] map = new string[0];
+
+    /// <summary>
+    /// Null when the level file is missing.
+    /// </summary>
+    public static Level Load(string levelName)
+    {
+        Level level = ResourceManager.DeserializeFromTextFile<Level>("Game/Levels/" + levelName + ".txt");
+        if (level != null)
+        {
+            level.name = levelName;
+        }
+        return level;
+    }
+
+    public static int GetSavedStars(string levelName)
+    {
+        return PlayerPrefs.GetInt(levelName + ".stars", 0);
+    }
+
+    public static int GetSavedHighScore(string levelName)
+    {
+        return PlayerPrefs.GetInt(levelName + ".highscore", 0);
+    }
+
+    public static void SaveResult(string levelName, int stars, int highScore)
+    {
+        PlayerPrefs.SetInt(levelName + ".stars", stars);
+        PlayerPrefs.SetInt(levelName + ".highscore", highScore);
+        PlayerPrefs.Save();
+    }
+}
