@@ -5,7 +5,7 @@ using System.Linq;
 using StandIn;
 using UnityEngine;
 
-/// <summary>The start's commands, one a line: wait, press, hold, show, quit.</summary>
+/// <summary>The start's commands, one a line: wait, press, hold, click, drag, show, quit.</summary>
 public static class Commands
 {
     /// <summary>Starts the game afresh from scene 0.</summary>
@@ -36,6 +36,16 @@ public static class Commands
                 Input.Feed(key, false);
                 Engine.Frame();
                 break;
+            case "click":
+            case "drag":
+                bool drag = words[0] == "drag";
+                string path = drag ? string.Join(" ", words.Skip(1).Take(words.Length - 3)) : rest;
+                GameObject target = Active(path);
+                if (target == null) { output.WriteLine("no active object " + path); break; }
+                if (drag) UICamera.Drag(target, new Vector2(Seconds(words, words.Length - 2, 0f), Seconds(words, words.Length - 1, 0f)));
+                else UICamera.Click(target);
+                Engine.Frame();
+                break;
             case "show":
                 Show(output);
                 break;
@@ -43,11 +53,18 @@ public static class Commands
                 Quit();
                 return false;
             default:
-                output.WriteLine("unknown command: " + words[0] + " (wait S, press KEY [S], hold KEY S, show, quit)");
+                output.WriteLine("unknown command: " + words[0] + " (wait S, press KEY [S], hold KEY S, click PATH, drag PATH DX DY, show, quit)");
                 break;
         }
         if (Engine.QuitRequested) { Quit(); return false; }
         return true;
+    }
+
+    /// <summary>The active object at a scene path ("/UI Root (2D)/Panel/..."), or whose path ends with the given one.</summary>
+    static GameObject Active(string path)
+    {
+        return Engine.AllSceneObjects().FirstOrDefault(g => g.activeInHierarchy &&
+            (path.StartsWith("/") ? Engine.PathOf(g) == path : Engine.PathOf(g).EndsWith("/" + path)));
     }
 
     static float Seconds(string[] words, int index, float fallback)
@@ -62,14 +79,17 @@ public static class Commands
         PlayerPrefs.Save();
     }
 
-    /// <summary>The screen: the scene's active objects, with the text of the labels among them.</summary>
+    /// <summary>The screen: the active UI objects, with the text of their labels.</summary>
     public static void Show(TextWriter output)
     {
-        output.WriteLine("scene " + Engine.CurrentScene + ", time " + Time.time.ToString("F1", CultureInfo.InvariantCulture));
-        foreach (GameObject go in Engine.AllSceneObjects().Where(g => g.activeInHierarchy))
-        {
-            string depth = new string(' ', 2 * (Engine.PathOf(go).Count(c => c == '/') - 1));
-            output.WriteLine(depth + go.name);
-        }
+        UIController ui = UIController.GetInstance();
+        output.WriteLine("scene " + Engine.CurrentScene + (ui ? ", " + ui.currentState : "") + ", time " + Time.time.ToString("F1", CultureInfo.InvariantCulture));
+        foreach (GameObject root in Engine.Roots.Where(r => r.GetComponent<UIRoot>() != null).ToList())
+            foreach (GameObject go in root.GetComponentsInChildren<Transform>().Select(t => t.gameObject))
+            {
+                UILabel label = go.GetComponent<UILabel>();
+                string depth = new string(' ', 2 * (Engine.PathOf(go).Count(c => c == '/') - 1));
+                output.WriteLine(depth + go.name + (label != null && label.enabled ? " \"" + label.text + "\"" : ""));
+            }
     }
 }

@@ -8,13 +8,11 @@ using Xunit;
 /// <summary>Starts the game as the start does, with its data in a fresh folder, and drives it with the start's commands.</summary>
 public static class TestGame
 {
-    public static StringWriter Output = new StringWriter();
 
     public static void Boot()
     {
         string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Settings.Set("GAME_DATA", data);
-        Output = new StringWriter();
         Commands.Boot();
     }
 

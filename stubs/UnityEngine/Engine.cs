@@ -229,7 +229,8 @@ namespace StandIn
         public static void LogError(Exception e)
         {
             Errors.Add(e);
-            Console.Error.WriteLine("Exception: " + e);
+            string at = (e.StackTrace ?? "").Split('\n')[0].Trim();
+            Console.Error.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + " " + at);
         }
 
         internal static void Send(GameObject go, string method, object value)
@@ -418,6 +419,7 @@ namespace StandIn
         #region Instantiate
         internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
         {
+            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
