@@ -8,9 +8,10 @@ using UnityEngine;
 /// <summary>The start's commands, one a line: wait, press, hold, click, drag, show, quit.</summary>
 public static class Commands
 {
-    /// <summary>Starts the game afresh from scene 0.</summary>
+    /// <summary>Starts the game afresh from scene 0 (and the game server's stand-in, with GAME_SERVER_PORT set).</summary>
     public static void Boot()
     {
+        GameServer.StartFromSettings();
         Engine.Reset();
         Scenes.Register();
         Engine.LoadScene(0);

@@ -50,8 +50,9 @@ public static class Rest
     }
 
     /// <summary>
-    /// The server's clock: the callback gets an answer whose "results" is the time in seconds
-    /// since 1970 (UTC), as text.
+    /// The server's clock: the callback gets an answer whose "results" is the time in
+    /// milliseconds since 1970 (UTC), as text: Inventory counts energy refills in it, in the
+    /// milliseconds of the event's energyRefreshTime.
     /// </summary>
     public static void ServerTime(Action<string> callback)
     {

@@ -154,7 +154,9 @@ namespace UnityEngine
             });
         }
 
-        public bool isDone { get { return _task.IsCompleted; } }
+        /// <summary>A request still running gets up to a frame's length of real time to finish, as it would on a
+        /// device, so that a local answer comes in the same frame in every run.</summary>
+        public bool isDone { get { return _task.IsCompleted || _task.Wait(TimeSpan.FromSeconds(Engine.FrameTime)); } }
         public byte[] bytes { get { return isDone ? _bytes ?? new byte[0] : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { Texture2D t = new Texture2D(); t.LoadImage(bytes); return t; } }

@@ -17,9 +17,11 @@ namespace StandIn
             return string.IsNullOrEmpty(value) ? fallback : value;
         }
 
+        /// <summary>A null value drops what was set, so the environment variable counts again.</summary>
         public static void Set(string name, string value)
         {
-            _set[name] = value;
+            if (value == null) _set.Remove(name);
+            else _set[name] = value;
         }
     }
 }
