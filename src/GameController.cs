@@ -757,8 +757,8 @@ public class GameController : MonoBehaviour
     #region End of level
     /// <summary>
     /// The player reached the exit: the stars (at least one for a win), the best stars and the
-    /// high score of the level are saved, the tokens go into the Inventory, and a world that the
-    /// new star total unlocks is noted for the results.
+    /// high score of the level are saved, the tokens go into the Inventory (as event chests in the
+    /// event's levels), and a world that the new star total unlocks is noted for the results.
     /// </summary>
     public void EndLevel()
     {
@@ -781,14 +781,53 @@ public class GameController : MonoBehaviour
         controller.RefreshTotalStars();
         _newWorldUnlocked = FindWorldUnlockedByStars(starsBefore, controller.StarsCollected);
 
-        if (_tokens > 0)
+        Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
+        if ("EventDungeon" == controller.GetLevelFlow().name)
         {
-            GameObject.Find("/Inventory").GetComponent<Inventory>().AddItem(TileId.Token, _tokens);
+            AddEventChests(inventory);
+        }
+        else if (_tokens > 0)
+        {
+            inventory.AddItem(TileId.Token, _tokens);
         }
 
         if (_player != null)
         {
             _player.ExitLevel();
+        }
+    }
+
+    /// <summary>
+    /// In the event's levels the tokens are event chests: each one's kind is drawn by weight
+    /// from the level's grind table (the event's "@default" one for a level it does not list),
+    /// and the first three-star win of a level adds its mastery chest.
+    /// </summary>
+    private void AddEventChests(Inventory inventory)
+    {
+        EventManager events = EventManager.GetInstance();
+        Dictionary<string, EventManager.LevelItem> levels = events.Event.levelTable;
+        EventManager.LevelItem table = levels.ContainsKey(_level.name) ? levels[_level.name] : levels["@default"];
+        int totalWeight = 0;
+        foreach (EventManager.RewardItem reward in table.grindTable)
+        {
+            totalWeight += reward.weight;
+        }
+        for (int i = 0; i < _tokens; i++)
+        {
+            int roll = Random.Range(0, totalWeight);
+            foreach (EventManager.RewardItem reward in table.grindTable)
+            {
+                roll -= reward.weight;
+                if (roll < 0)
+                {
+                    inventory.AddEventToken(reward.id, 1);
+                    break;
+                }
+            }
+        }
+        if (_stars == 3 && !events.HasMastered(_level.name))
+        {
+            inventory.AddEventToken(events.Master(_level.name), 1);
         }
     }
 

@@ -23,21 +23,10 @@ public sealed class ScreenWorldSelect : ScreenBase
         JoystickNav lastNav = null;
 
         EventManager events = EventManager.GetInstance();
-        if (scVars.bShowEvents && events != null && events.Event != null && events.IsEventActive)
+        if (scVars.bShowEvents && events != null)
         {
-            CaveInfo eventCave = worlds.GetCaveInfo(EventCave);
-            if (eventCave != null)
-            {
-                GameObject eventPrefab = (GameObject)Resources.Load("UI/Prefabs/Event - World Container", typeof(GameObject));
-                GameObject panel = NGUITools.AddChild(ScrollContent.gameObject, eventPrefab);
-                EventWorldPanel eventPanel = panel.GetComponent<EventWorldPanel>();
-                eventPanel.SetParent(this);
-                int starsWon;
-                int starsTotal;
-                CountStars(EventCave, out starsWon, out starsTotal);
-                eventPanel.SetWorld(eventCave, events.IsEventLocked, true, starsWon, starsTotal);
-                lastNav = LinkNav(panel, lastNav);
-            }
+            // The event and its phase come from the server, so its tile is added once they are in.
+            events.Refresh(time => AddEventPanel(worlds, events));
         }
 
         for (int i = 0; i < worlds.caves.Length; i++)
@@ -72,6 +61,28 @@ public sealed class ScreenWorldSelect : ScreenBase
         }
 
         InputCtrl.backPressedEvent += ActionBack;
+    }
+
+    /// <summary>
+    /// The event's tile, first in the strip, while the event is shown.
+    /// </summary>
+    private void AddEventPanel(WorldsInfo worlds, EventManager events)
+    {
+        CaveInfo eventCave = worlds.GetCaveInfo(EventCave);
+        if (!this || eventCave == null || events.Event == null || !events.IsEventActive)
+        {
+            return;
+        }
+        GameObject eventPrefab = (GameObject)Resources.Load("UI/Prefabs/Event - World Container", typeof(GameObject));
+        GameObject panel = NGUITools.AddChild(ScrollContent.gameObject, eventPrefab);
+        panel.transform.SetAsFirstSibling();
+        EventWorldPanel eventPanel = panel.GetComponent<EventWorldPanel>();
+        eventPanel.SetParent(this);
+        int starsWon;
+        int starsTotal;
+        CountStars(EventCave, out starsWon, out starsTotal);
+        eventPanel.SetWorld(eventCave, events.IsEventLocked, true, starsWon, starsTotal);
+        ScrollContent.Reposition();
     }
 
     /// <summary>

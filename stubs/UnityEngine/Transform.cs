@@ -41,6 +41,7 @@ namespace UnityEngine
         public Transform GetChild(int index) { return _children[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(_children).GetEnumerator(); }
         public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
+        public void SetAsFirstSibling() { if (_parent != null) { _parent._children.Remove(this); _parent._children.Insert(0, this); } }
         public bool IsChildOf(Transform t) { for (Transform p = this; p != null; p = p._parent) if (p == t) return true; return false; }
 
         public Transform Find(string path)
