@@ -185,7 +185,7 @@ public sealed class Inventory : MonoBehaviour
 
                                 AddItem(TileId.Energy, (int)fillCounter * EventManager.GetInstance().Event.energyRefreshCount);
 
-                                EnergyTimer.Run(remainTime);
+                                EnergyTimer.Run(EventManager.GetInstance().Event.energyRefreshTime - remainTime);
                                 PlayerPrefs.SetString("energy_timer", savedTime.ToString());
                             }
                         }

@@ -26,7 +26,10 @@ namespace StandIn
         public static void StartFromSettings()
         {
             string port = Settings.Get("GAME_SERVER_PORT");
-            if (string.IsNullOrEmpty(port) || port == _port)
+            if (string.IsNullOrEmpty(port))
+                return;
+            Settings.Set("GAME_SERVER", "http://127.0.0.1:" + port);
+            if (port == _port)
                 return;
             if (_listener != null)
                 _listener.Close();
@@ -34,7 +37,6 @@ namespace StandIn
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _listener.Start();
             _port = port;
-            Settings.Set("GAME_SERVER", "http://127.0.0.1:" + port);
             HttpListener listener = _listener;
             Task.Run(() => Serve(listener));
         }
