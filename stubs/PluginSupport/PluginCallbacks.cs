@@ -45,6 +45,21 @@ namespace StandIn
 			}
 		}
 
+		// a new start: answers still queued are dropped and the plug-ins forget this run's sessions,
+		// balances and the handlers the game's objects gave them
+		internal static void Reset()
+		{
+			lock( _liPending )
+			{
+				_liPending.Clear();
+			}
+			FacebookCombo.Reset();
+			TwitterCombo.logout();
+			Prime31.PlayGameServices.Reset();
+			TapjoyPlugin.TestSetTapPoints( 0 );
+			SponsorPay.SponsorPayPluginMonoBehaviour.Reset();
+		}
+
 		void Update()
 		{
 			RunPending();

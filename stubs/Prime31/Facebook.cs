@@ -46,6 +46,21 @@ public static class FacebookManager
 	public static event Action<Dictionary<string, object>> shareDialogSucceededEvent;
 	public static event Action<P31Error> shareDialogFailedEvent;
 
+	internal static void Reset()
+	{
+		sessionOpenedEvent = null;
+		preLoginSucceededEvent = null;
+		loginFailedEvent = null;
+		dialogCompletedWithUrlEvent = null;
+		dialogFailedEvent = null;
+		graphRequestCompletedEvent = null;
+		graphRequestFailedEvent = null;
+		reauthorizationSucceededEvent = null;
+		reauthorizationFailedEvent = null;
+		shareDialogSucceededEvent = null;
+		shareDialogFailedEvent = null;
+	}
+
 	internal static void LoginSucceeded()
 	{
 		preLoginSucceededEvent?.Invoke();
@@ -89,6 +104,13 @@ public static class FacebookCombo
 	internal static P31Error NotSignedIn()
 	{
 		return new P31Error( NOT_SIGNED_IN );
+	}
+
+	internal static void Reset()
+	{
+		logout();
+		Facebook.instance._dScores.Clear();
+		FacebookManager.Reset();
 	}
 
 	public static void init()
@@ -174,7 +196,7 @@ public sealed class Facebook
 	static readonly Facebook _instance = new Facebook();
 
 	// scores posted in this run, by user id
-	readonly Dictionary<string, int> _dScores = new Dictionary<string, int>();
+	internal readonly Dictionary<string, int> _dScores = new Dictionary<string, int>();
 
 	public static Facebook instance
 	{

@@ -37,6 +37,19 @@ namespace Prime31
 		public static event Action<string, bool> unlockAchievementSucceededEvent;
 		public static event Action<string, string> unlockAchievementFailedEvent;
 
+		internal static void Reset()
+		{
+			authenticationSucceededEvent = null;
+			authenticationFailedEvent = null;
+			userSignedOutEvent = null;
+			loadScoresSucceededEvent = null;
+			loadScoresFailedEvent = null;
+			submitScoreSucceededEvent = null;
+			submitScoreFailedEvent = null;
+			unlockAchievementSucceededEvent = null;
+			unlockAchievementFailedEvent = null;
+		}
+
 		internal static void AuthenticationSucceeded( string sPlayerId )
 		{
 			authenticationSucceededEvent?.Invoke( sPlayerId );
@@ -91,6 +104,14 @@ namespace Prime31
 		// best score of the local player by leaderboard, and the achievements unlocked, in this run
 		static readonly Dictionary<string, long> _dMyBest = new Dictionary<string, long>();
 		static readonly HashSet<string> _hsAchievements = new HashSet<string>();
+
+		internal static void Reset()
+		{
+			_bSignedIn = false;
+			_dMyBest.Clear();
+			_hsAchievements.Clear();
+			GPGManager.Reset();
+		}
 
 		public static void init( string clientId, bool requestAppStateScope, bool fetchMetadataAfterAuthentication, bool pauseUnityWhileShowingFullScreenViews )
 		{

@@ -29,11 +29,18 @@ namespace SponsorPay
 	// the scene component of the plug-in; the game only asks it for the plug-in
 	public class SponsorPayPluginMonoBehaviour : MonoBehaviour
 	{
-		static readonly SponsorPayPlugin _oPlugin = new SponsorPayPlugin();
+		static SponsorPayPlugin _oPlugin = new SponsorPayPlugin();
 
 		public static SponsorPayPlugin PluginInstance
 		{
 			get { return _oPlugin; }
+		}
+
+		// a new start: a new plug-in, with no handlers and no coins waiting
+		internal static void Reset()
+		{
+			_oPlugin = new SponsorPayPlugin();
+			SponsorPayPlugin._dNewCoins = 0;
 		}
 	}
 
@@ -42,7 +49,7 @@ namespace SponsorPay
 		const string NO_FILL = "no fill";
 
 		// coins earned and not yet asked for (set by a test)
-		static double _dNewCoins;
+		internal static double _dNewCoins;
 
 		public event Action<string> OnOfferWallResultReceived;
 		public event Action<string> OnNativeExceptionReceived;

@@ -61,6 +61,7 @@ namespace StandIn
             Input.Reset();
             Application.ForgetDataPath();
             PlayerPrefs.Reload();
+            PluginCallbacks.Reset();
         }
 
         /// <summary>Loads a registered scene at once (the start loads scene 0 this way).</summary>
@@ -496,6 +497,14 @@ namespace StandIn
             {
                 IList copy = (IList)Activator.CreateInstance(value.GetType());
                 foreach (object item in list) copy.Add(Remap(item, map));
+                return copy;
+            }
+            // a serializable object of the game's or the stand-ins' (an EventDelegate, an anchor): a copy of its own
+            Type type = value.GetType();
+            if (type.IsClass && type.IsSerializable && !(value is string) && !(value is Delegate) && type.Assembly != typeof(object).Assembly)
+            {
+                object copy = Activator.CreateInstance(type, true);
+                CopyFields(value, copy, map);
                 return copy;
             }
             return value;

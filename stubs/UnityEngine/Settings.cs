@@ -12,11 +12,12 @@ namespace StandIn
         {
             string value;
             if (_set.TryGetValue(name, out value))
-                return value;
+                return string.IsNullOrEmpty(value) ? fallback : value;
             value = Environment.GetEnvironmentVariable(name);
             return string.IsNullOrEmpty(value) ? fallback : value;
         }
 
+        /// <summary>A test's value; an empty one unsets the setting.</summary>
         public static void Set(string name, string value)
         {
             _set[name] = value;

@@ -73,7 +73,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static string[] GetJoystickNames() { return new string[0]; }
+        /// <summary>The joysticks attached: the one the setting GAME_JOYSTICK names, none when unset.</summary>
+        public static string[] GetJoystickNames() { string pad = Settings.Get("GAME_JOYSTICK"); return pad == null ? new string[0] : new[] { pad }; }
         public static void ResetInputAxes() { _down.Clear(); _up.Clear(); _held.Clear(); }
 
         /// <summary>Buttons as a default input setup names them.</summary>
