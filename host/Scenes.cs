@@ -70,6 +70,9 @@ public static class Scenes
         Scene(social.AddComponent<scTapjoy>());
         Scene(social.AddComponent<scFyber>());
         Scene(social.AddComponent<MATControl>());
+        social.GetComponent<scFacebook>().txAIMugshots = new Texture2D[9];
+        Scene(social.AddComponent<scGameCenter>());
+        scGameAnalytics.InitGameAnalytics();
         new GameObject("Audio (SFX)").AddComponent<AudioSource>();
         new GameObject("MogaControllerManager").AddComponent<Moga_ControllerManager>();
     }

@@ -13,6 +13,11 @@ public sealed class ScreenWorldSelect : ScreenBase
     public UIGrid ScrollContent;
     public UIScrollView ScrollView;
     public UIScrollBar Scroller;
+    /// <summary>
+    /// The game's own popup for a reminder that came due since the last start; its yes button goes to
+    /// a screen through this screen's actions.
+    /// </summary>
+    public scNotification Notification;
 
     private bool bLockInput = false;
 
@@ -72,6 +77,9 @@ public sealed class ScreenWorldSelect : ScreenBase
         }
 
         InputCtrl.backPressedEvent += ActionBack;
+
+        // Shows only when a reminder is due.
+        Notification.ShowNotification(true);
     }
 
     /// <summary>

@@ -30,6 +30,8 @@ public sealed class ZalnotiaAds : ScreenBase
 	
 	public void FadeIn()
 	{
+		// The fade out switches the splash off; showing it again (back at the title) switches it on.
+		gameObject.SetActive(true);
 		goFaderPanel.SetActive(true);
 		goArtPanel.SetActive(true);
 
