@@ -91,6 +91,10 @@ public class ServiceTests : IDisposable
         TestGame.Boot();
         TestGame.Do("wait 3", "press Return", "wait 1.5", "click Social/Facebook", "click Login/Log In", "wait 0.5");
         Assert.Equal(scVars.iIncentiveFacebook, Gold());
+        TestGame.Do("click Social/Facebook", "click Like/Like", "click Gen Popup(Clone)/Yes", "click Social/Facebook", "click Invite/Invite",
+            "wait 0.1", "click Gen Popup(Clone)/Yes");
+        Assert.Contains("OpenURL https://www.facebook.com/", _log.ToString());
+        Assert.Contains("Facebook: dialog apprequests", _log.ToString());
         TestGame.Do("click Social/Twitter", "wait 0.3", "click Login/Log In", "wait 1.5", "click Social/Twitter", "wait 0.3",
             "click Options/Tweet", "click Message/Preset", "click Message/Image", "click Message/Send", "wait 0.2");
         Assert.Equal(scVars.iIncentiveFacebook + scVars.iIncentiveTwitter, Gold());
