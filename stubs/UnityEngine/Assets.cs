@@ -135,11 +135,12 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            // a local file is read at once, so that runs repeat; the network answers when it does
+            if (url.StartsWith("file://")) { _task = Task.CompletedTask; ReadFile(); return; }
             _task = Task.Run(async () =>
             {
                 try
                 {
-                    if (url.StartsWith("file://")) { _bytes = File.ReadAllBytes(new Uri(url).LocalPath); return; }
                     var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
                     if (postData != null) request.Content = new ByteArrayContent(postData);
                     if (headers != null)
@@ -152,6 +153,12 @@ namespace UnityEngine
                 }
                 catch (Exception e) { error = e.Message; _bytes = new byte[0]; }
             });
+        }
+
+        void ReadFile()
+        {
+            try { _bytes = File.ReadAllBytes(new Uri(url).LocalPath); }
+            catch (Exception e) { error = e.Message; _bytes = new byte[0]; }
         }
 
         public bool isDone { get { return _task.IsCompleted; } }
