@@ -60,11 +60,14 @@ public static class Commands
         return true;
     }
 
-    /// <summary>The active object at a scene path ("/UI Root (2D)/Panel/..."), or whose path ends with the given one.</summary>
+    /// <summary>The active object at a scene path ("/UI Root (2D)/Panel/..."), or whose path ends with the given one;
+    /// "PATH#N" is the Nth of them (from 1), as in a list of copies of one prefab.</summary>
     static GameObject Active(string path)
     {
-        return Engine.AllSceneObjects().FirstOrDefault(g => g.activeInHierarchy &&
-            (path.StartsWith("/") ? Engine.PathOf(g) == path : Engine.PathOf(g).EndsWith("/" + path)));
+        int hash = path.LastIndexOf('#'), n;
+        if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out n)) n = 1; else path = path.Substring(0, hash);
+        return Engine.AllSceneObjects().Where(g => g.activeInHierarchy &&
+            (path.StartsWith("/") ? Engine.PathOf(g) == path : Engine.PathOf(g).EndsWith("/" + path))).Skip(n - 1).FirstOrDefault();
     }
 
     static float Seconds(string[] words, int index, float fallback)

@@ -70,6 +70,7 @@ public static class Scenes
         Scene(social.AddComponent<scTapjoy>());
         Scene(social.AddComponent<scFyber>());
         Scene(social.AddComponent<MATControl>());
+        Scene(social.AddComponent<StoreKitListener>());
         new GameObject("Audio (SFX)").AddComponent<AudioSource>();
         new GameObject("MogaControllerManager").AddComponent<Moga_ControllerManager>();
     }
