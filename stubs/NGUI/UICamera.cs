@@ -96,7 +96,8 @@ public class UICamera : MonoBehaviour
 		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
-	/// <summary>A drag over go (or fallThrough when go is null) by delta screen pixels: press, drag, release.</summary>
+	/// <summary>A drag over go (or fallThrough when go is null) by delta screen pixels: press, then the finger moves
+	/// over DragFrames frames (one OnDrag a frame), then release.</summary>
 	public static void Drag(GameObject go, Vector2 delta)
 	{
 		GameObject target = Press(go);
@@ -105,14 +106,21 @@ public class UICamera : MonoBehaviour
 		touch.dragged = target;
 		touch.dragStarted = true;
 		target.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
-		touch.delta = delta;
-		touch.totalDelta += delta;
-		touch.pos += delta;
-		lastTouchPosition = touch.pos;
-		target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
-		target.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+		for (int i = 0; i < DragFrames; i++)
+		{
+			if (i > 0) StandIn.Engine.Frame();
+			touch.delta = delta / DragFrames;
+			touch.totalDelta += touch.delta;
+			touch.pos += touch.delta;
+			lastTouchPosition = touch.pos;
+			if (target) target.SendMessage("OnDrag", touch.delta, SendMessageOptions.DontRequireReceiver);
+		}
+		if (target) target.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
 		Release(target);
 	}
+
+	/// <summary>The frames a drag lasts: a quarter of a second.</summary>
+	public const int DragFrames = 8;
 
 	static GameObject Press(GameObject go)
 	{

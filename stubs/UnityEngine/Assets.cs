@@ -208,12 +208,30 @@ namespace UnityEngine
         public void Pause() { isPlaying = false; }
     }
 
-    /// <summary>Keeps the parameters it is set; no animation plays.</summary>
+    /// <summary>Keeps the parameters it is set; no animation plays. The clips' animation events are what a view gives
+    /// in events, "Trigger:seconds:Method": the method is sent to the animator's object and up its parents that many
+    /// game seconds after the trigger is set.</summary>
     public partial class Animator : Behaviour
     {
         readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
         public float speed = 1f;
-        public void SetTrigger(string name) { _parameters[name] = true; }
+        public string[] events = new string[0];
+        public void SetTrigger(string name)
+        {
+            _parameters[name] = true;
+            foreach (string[] e in events.Select(e => e.Split(':')).Where(e => e[0] == name))
+                for (Transform t = transform; t != null; t = t.parent)
+                    if (t.GetComponent<MonoBehaviour>() is MonoBehaviour owner)
+                    {
+                        Engine.StartCoroutine(owner, Event(float.Parse(e[1], System.Globalization.CultureInfo.InvariantCulture), e[2]), null);
+                        break;
+                    }
+        }
+        System.Collections.IEnumerator Event(float seconds, string method)
+        {
+            yield return new WaitForSeconds(seconds);
+            if (this && gameObject.activeInHierarchy) gameObject.SendMessageUpwards(method, SendMessageOptions.DontRequireReceiver);
+        }
         public void ResetTrigger(string name) { _parameters.Remove(name); }
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }
