@@ -29,11 +29,21 @@ namespace SponsorPay
 	// the scene component of the plug-in; the game only asks it for the plug-in
 	public class SponsorPayPluginMonoBehaviour : MonoBehaviour
 	{
-		static readonly SponsorPayPlugin _oPlugin = new SponsorPayPlugin();
+		static SponsorPayPlugin _oPlugin;
+		static int _iStart;
 
+		// one plug-in a start of the game, as the app has
 		public static SponsorPayPlugin PluginInstance
 		{
-			get { return _oPlugin; }
+			get
+			{
+				if( null == _oPlugin || _iStart != Engine.Starts )
+				{
+					_oPlugin = new SponsorPayPlugin();
+					_iStart = Engine.Starts;
+				}
+				return _oPlugin;
+			}
 		}
 	}
 

@@ -51,8 +51,12 @@ namespace StandIn
         }
 
         /// <summary>Destroys every object (those kept on load too) and forgets scenes, timers and errors.</summary>
+        /// <summary>Counts the starts of the game (Reset): the plug-in stand-ins keep their state for one start.</summary>
+        public static int Starts { get; private set; }
+
         public static void Reset()
         {
+            Starts++;
             foreach (GameObject go in _roots.ToList()) DestroyNow(go);
             _roots.Clear(); _scenes.Clear(); _sceneNames.Clear(); _coroutines.Clear(); _invokes.Clear();
             _delayedDestroys.Clear(); _destroyQueue.Clear(); Errors.Clear();
