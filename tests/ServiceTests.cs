@@ -189,7 +189,9 @@ public class ServiceTests : IDisposable
         Settings.Set("GAME_PLAYER", "me:Mia");
         Settings.Set("GAME_FRIENDS", Path.Combine(_parse, "friends.txt"));
         File.WriteAllText(Path.Combine(_parse, "friends.txt"), "[{\"id\":\"f1\",\"name\":\"Ann Lee\",\"score\":0},{\"id\":\"f2\",\"name\":\"Bob\",\"score\":0}]");
-        Table("score", "{'uid':'me','lvl':[50,400,0,0,0]},{'uid':'f1','lvl':[300,10,0,0,0,7]},{'uid':'f2','lvl':[100]},{'uid':'x9','lvl':[999]}");
+        // A cloud row holds a score for each level of levelprefs.
+        string rest = string.Concat(Enumerable.Repeat(",0", 18));
+        Table("score", "{'uid':'me','lvl':[50,400" + rest + "]},{'uid':'f1','lvl':[300,10" + rest + "]},{'uid':'f2','lvl':[100,0" + rest + "]},{'uid':'x9','lvl':[999,0" + rest + "]}");
         TestGame.Boot();
         TestGame.Do("wait 3", "press Return", "wait 1.5");
         PlayerPrefs.SetInt("JapaneseGarden.JG_01.Score", 200);
