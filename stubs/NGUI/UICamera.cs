@@ -81,6 +81,8 @@ public class UICamera : MonoBehaviour
 		if (target == null) return;
 		foreach (KeyCode key in _keys)
 			if (Input.GetKeyDown(key)) target.SendMessage("OnKey", key, SendMessageOptions.DontRequireReceiver);
+		// The submit keys click the selected object, as a tap on it would.
+		if (target && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))) Click(target);
 	}
 
 	/// <summary>A tap on go (or, when go is null, on nothing, which goes to fallThrough) with the left
