@@ -70,6 +70,11 @@ public static class Scenes
         Scene(social.AddComponent<scTapjoy>());
         Scene(social.AddComponent<scFyber>());
         Scene(social.AddComponent<MATControl>());
+        social.GetComponent<scFacebook>().txAIMugshots = new Texture2D[9];
+        Scene(social.AddComponent<scGameCenter>());
+        Scene(social.AddComponent<StoreKitListener>());
+        // Nothing in the game's code starts the analytics wrapper: the scene does.
+        scGameAnalytics.InitGameAnalytics();
         new GameObject("Audio (SFX)").AddComponent<AudioSource>();
         new GameObject("MogaControllerManager").AddComponent<Moga_ControllerManager>();
     }

@@ -135,11 +135,12 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            // a local file is read at once, so that runs repeat; the network answers when it does
+            if (url.StartsWith("file://")) { _task = Task.CompletedTask; ReadFile(); return; }
             _task = Task.Run(async () =>
             {
                 try
                 {
-                    if (url.StartsWith("file://")) { _bytes = File.ReadAllBytes(new Uri(url).LocalPath); return; }
                     var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
                     if (postData != null) request.Content = new ByteArrayContent(postData);
                     if (headers != null)
@@ -152,6 +153,12 @@ namespace UnityEngine
                 }
                 catch (Exception e) { error = e.Message; _bytes = new byte[0]; }
             });
+        }
+
+        void ReadFile()
+        {
+            try { _bytes = File.ReadAllBytes(new Uri(url).LocalPath); }
+            catch (Exception e) { error = e.Message; _bytes = new byte[0]; }
         }
 
         /// <summary>A request still running gets up to a frame's length of real time to finish, as it would on a
@@ -210,12 +217,30 @@ namespace UnityEngine
         public void Pause() { isPlaying = false; }
     }
 
-    /// <summary>Keeps the parameters it is set; no animation plays.</summary>
+    /// <summary>Keeps the parameters it is set; no animation plays. The clips' animation events are what a view gives
+    /// in events, "Trigger:seconds:Method": the method is sent to the animator's object and up its parents that many
+    /// game seconds after the trigger is set.</summary>
     public partial class Animator : Behaviour
     {
         readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
         public float speed = 1f;
-        public void SetTrigger(string name) { _parameters[name] = true; }
+        public string[] events = new string[0];
+        public void SetTrigger(string name)
+        {
+            _parameters[name] = true;
+            foreach (string[] e in events.Select(e => e.Split(':')).Where(e => e[0] == name))
+                for (Transform t = transform; t != null; t = t.parent)
+                    if (t.GetComponent<MonoBehaviour>() is MonoBehaviour owner)
+                    {
+                        Engine.StartCoroutine(owner, Event(float.Parse(e[1], System.Globalization.CultureInfo.InvariantCulture), e[2]), null);
+                        break;
+                    }
+        }
+        System.Collections.IEnumerator Event(float seconds, string method)
+        {
+            yield return new WaitForSeconds(seconds);
+            if (this && gameObject.activeInHierarchy) gameObject.SendMessageUpwards(method, SendMessageOptions.DontRequireReceiver);
+        }
         public void ResetTrigger(string name) { _parameters.Remove(name); }
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }

@@ -12,16 +12,15 @@ namespace StandIn
         {
             string value;
             if (_set.TryGetValue(name, out value))
-                return value;
+                return string.IsNullOrEmpty(value) ? fallback : value;
             value = Environment.GetEnvironmentVariable(name);
             return string.IsNullOrEmpty(value) ? fallback : value;
         }
 
-        /// <summary>A null value drops what was set, so the environment variable counts again.</summary>
+        /// <summary>A test's value; an empty one unsets the setting.</summary>
         public static void Set(string name, string value)
         {
-            if (value == null) _set.Remove(name);
-            else _set[name] = value;
+            _set[name] = value;
         }
     }
 }
