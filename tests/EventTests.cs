@@ -25,13 +25,11 @@ public class EventTests : IDisposable
     public void Dispose()
     {
         foreach (string name in new[] { "GAME_SERVER_PORT", "GAME_EVENTS", "GAME_ONLINE", "GAME_SERVER" })
-            Settings.Set(name, null);
-        scVars.bShowEvents = false;
-        scVars.bNetworkErrorPopupVisible = false;
+            Settings.Set(name, "");
     }
 
     [Fact]
-    public void TheEventTileLeadsToItsLevelsWhereALaunchSpendsEnergyGivenBackWhenTheServerIsGone()
+    public void TheEventTileLeadsToItsLevelsWhereALaunchSpendsEnergyGivenBackWhenOffline()
     {
         Serve(start: -1, end: 24, clean: 25);
         TestGame.Boot();
@@ -41,7 +39,7 @@ public class EventTests : IDisposable
         Assert.Contains("Count \"00:23:59:", world);
         Assert.Contains("\"Play now\"", world);
 
-        TestGame.Do("click UnlockNow", "wait 1.5", "click Tutorial/Close", "click Event - Level Container(Clone)", "wait 0.5");
+        TestGame.Do("click Event - WorldInfo(Clone)/UnlockNow", "wait 1.5", "click Tutorial/Close", "click Event - Level Container(Clone)", "wait 0.5");
         Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
         Assert.Equal(UIController.State.InLevelSelect, UIController.GetInstance().currentState);
         Assert.Equal(4, inventory.GetItemCount(TileId.Energy));
