@@ -208,12 +208,34 @@ namespace UnityEngine
         public void Pause() { isPlaying = false; }
     }
 
-    /// <summary>Keeps the parameters it is set; no animation plays.</summary>
+    /// <summary>Keeps the parameters it is set; no animation plays. The clips' animation events are kept as
+    /// clipEvents (a view sets them): the clip a trigger starts calls its function that many seconds later, sent to
+    /// the animated object and up through its parents, as the prefab passes it on to the screen that handles it.</summary>
     public partial class Animator : Behaviour
     {
+        [Serializable] public class ClipEvent { public string trigger = ""; public float time; public string function = ""; }
+        public ClipEvent[] clipEvents = new ClipEvent[0];
+        readonly List<KeyValuePair<float, string>> _due = new List<KeyValuePair<float, string>>();
         readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
         public float speed = 1f;
-        public void SetTrigger(string name) { _parameters[name] = true; }
+        public void SetTrigger(string name)
+        {
+            _parameters[name] = true;
+            foreach (ClipEvent e in clipEvents)
+                if (e.trigger == name)
+                {
+                    _due.Add(new KeyValuePair<float, string>(Time.time + e.time, e.function));
+                    StandIn.Engine.AddInvoke(this, "FireClipEvents", e.time, -1f);
+                }
+        }
+        void FireClipEvents()
+        {
+            foreach (var e in _due.Where(e => Time.time >= e.Key - 1e-4f).ToList())
+            {
+                _due.Remove(e);
+                gameObject.SendMessageUpwards(e.Value, SendMessageOptions.DontRequireReceiver);
+            }
+        }
         public void ResetTrigger(string name) { _parameters.Remove(name); }
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }

@@ -31,7 +31,7 @@ namespace StandIn
         public static bool QuitRequested { get; internal set; }
         public static IList<GameObject> Roots { get { return _roots.AsReadOnly(); } }
 
-        class Invocation { public MonoBehaviour owner; public string method; public float due, repeat; }
+        class Invocation { public Behaviour owner; public string method; public float due, repeat; }
 
         #region Scenes
         public static void RegisterScene(int index, string name, Action build)
@@ -296,7 +296,7 @@ namespace StandIn
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(Behaviour owner, string method, float time, float repeat)
         {
             _invokes.Add(new Invocation { owner = owner, method = method, due = Time.time + time, repeat = repeat });
         }
@@ -496,6 +496,14 @@ namespace StandIn
             {
                 IList copy = (IList)Activator.CreateInstance(value.GetType());
                 foreach (object item in list) copy.Add(Remap(item, map));
+                return copy;
+            }
+            Type type = value.GetType();
+            if (type.IsClass && type.IsSerializable && !(value is Object) && !(value is Delegate) && type.Assembly != typeof(object).Assembly)
+            {
+                // A serializable class (e.g. an EventDelegate) is copied by value, its references remapped too.
+                object copy = Activator.CreateInstance(type, true);
+                CopyFields(value, copy, map);
                 return copy;
             }
             return value;
