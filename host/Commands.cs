@@ -39,10 +39,13 @@ public static class Commands
             case "click":
             case "drag":
                 bool drag = words[0] == "drag";
-                string path = drag ? string.Join(" ", words.Skip(1).Take(words.Length - 3)) : rest;
+                float held;
+                bool hold = !drag && words.Length > 2 && float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out held);
+                string path = drag || hold ? string.Join(" ", words.Skip(1).Take(words.Length - (drag ? 3 : 2))) : rest;
                 GameObject target = Active(path);
                 if (target == null) { output.WriteLine("no active object " + path); break; }
                 if (drag) UICamera.Drag(target, new Vector2(Seconds(words, words.Length - 2, 0f), Seconds(words, words.Length - 1, 0f)));
+                else if (hold) UICamera.Click(target, () => Engine.Run(Seconds(words, words.Length - 1, 0f)));
                 else UICamera.Click(target);
                 Engine.Frame();
                 break;
@@ -53,18 +56,22 @@ public static class Commands
                 Quit();
                 return false;
             default:
-                output.WriteLine("unknown command: " + words[0] + " (wait S, press KEY [S], hold KEY S, click PATH, drag PATH DX DY, show, quit)");
+                output.WriteLine("unknown command: " + words[0] + " (wait S, press KEY [S], hold KEY S, click PATH[#N] [S], drag PATH DX DY, show, quit)");
                 break;
         }
         if (Engine.QuitRequested) { Quit(); return false; }
         return true;
     }
 
-    /// <summary>The active object at a scene path ("/UI Root (2D)/Panel/..."), or whose path ends with the given one.</summary>
+    /// <summary>The active object at a scene path ("/UI Root (2D)/Panel/..."), or whose path ends with the given one;
+    /// "PATH#N" is the Nth of them (from 1), for objects of the same name.</summary>
     static GameObject Active(string path)
     {
-        return Engine.AllSceneObjects().FirstOrDefault(g => g.activeInHierarchy &&
-            (path.StartsWith("/") ? Engine.PathOf(g) == path : Engine.PathOf(g).EndsWith("/" + path)));
+        int hash = path.LastIndexOf('#'), nth;
+        if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out nth)) nth = 1;
+        else path = path.Substring(0, hash);
+        return Engine.AllSceneObjects().Where(g => g.activeInHierarchy &&
+            (path.StartsWith("/") ? Engine.PathOf(g) == path : Engine.PathOf(g).EndsWith("/" + path))).Skip(nth - 1).FirstOrDefault();
     }
 
     static float Seconds(string[] words, int index, float fallback)

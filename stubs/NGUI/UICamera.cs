@@ -85,11 +85,15 @@ public class UICamera : MonoBehaviour
 
 	/// <summary>A tap on go (or, when go is null, on nothing, which goes to fallThrough) with the left
 	/// mouse button at the pointer: press, select, release, click.</summary>
-	public static void Click(GameObject go)
+	public static void Click(GameObject go) { Click(go, null); }
+
+	/// <summary>The same, held down while whilePressed runs (the start runs frames in it) before the release.</summary>
+	public static void Click(GameObject go, System.Action whilePressed)
 	{
 		GameObject target = Press(go);
 		if (target == null) return;
 		if (go != null) selectedObject = go;
+		if (whilePressed != null) whilePressed();
 		Release(target);
 		MouseOrTouch touch = GetTouch(currentTouchID);
 		touch.clickTime = RealTime.time;
