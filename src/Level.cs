@@ -4,7 +4,8 @@ using UnityEngine;
 /// One level: its map (rows of tile symbols, top row first, see TileTypes), time limit,
 /// diamonds needed to open the exit, the scores that earn each star and its tutorials. Loaded
 /// from Game/Levels/&lt;name&gt;.txt. The best stars and high score of a level are kept in
-/// PlayerPrefs under its name.
+/// PlayerPrefs as "&lt;world&gt;.&lt;filename&gt;.Stars" and ".Score", world and filename as
+/// Resources/levelprefs lists the level (the score key scParse reads).
 /// </summary>
 public sealed class Level
 {
@@ -33,18 +34,30 @@ public sealed class Level
 
     public static int GetSavedStars(string levelName)
     {
-        return PlayerPrefs.GetInt(levelName + ".stars", 0);
+        return PlayerPrefs.GetInt(PrefKey(levelName) + ".Stars", 0);
     }
 
     public static int GetSavedHighScore(string levelName)
     {
-        return PlayerPrefs.GetInt(levelName + ".highscore", 0);
+        return PlayerPrefs.GetInt(PrefKey(levelName) + ".Score", 0);
     }
 
     public static void SaveResult(string levelName, int stars, int highScore)
     {
-        PlayerPrefs.SetInt(levelName + ".stars", stars);
-        PlayerPrefs.SetInt(levelName + ".highscore", highScore);
+        PlayerPrefs.SetInt(PrefKey(levelName) + ".Stars", stars);
+        PlayerPrefs.SetInt(PrefKey(levelName) + ".Score", highScore);
         PlayerPrefs.Save();
+    }
+
+    /// <summary>
+    /// "&lt;world&gt;.&lt;filename&gt;" of the level's row in levelprefs; just the name for a level
+    /// not listed there.
+    /// </summary>
+    private static string PrefKey(string levelName)
+    {
+        scCSV prefs = new scCSV();
+        prefs.LoadCSVFromResource("levelprefs", true);
+        int row = prefs.Find(levelName);
+        return row < 0 ? levelName : prefs.Get(row, "world") + "." + levelName;
     }
 }
