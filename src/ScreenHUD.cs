@@ -19,11 +19,33 @@ public sealed class ScreenHUD : MonoBehaviour
     public GameObject Diamonds;
     public GameObject TreasureChests;
 
-    // On-screen controls.
+    // On-screen controls: the d-pad's arrows and the grab button move and grab while held.
     public UIWidget DPad;
     public UIWidget GrabButton;
+    public GameObject DPadUp;
+    public GameObject DPadDown;
+    public GameObject DPadLeft;
+    public GameObject DPadRight;
 
     private string _purchaseItem;
+
+    void Start()
+    {
+        ListenToDPad(DPadUp, Vector2.up);
+        ListenToDPad(DPadDown, -Vector2.up);
+        ListenToDPad(DPadLeft, -Vector2.right);
+        ListenToDPad(DPadRight, Vector2.right);
+        UIEventListener.Get(GrabButton.gameObject).onPress = delegate(GameObject go, bool pressed) {
+            Controller.GetInstance().SetGrab(pressed);
+        };
+    }
+
+    private void ListenToDPad(GameObject arrow, Vector2 direction)
+    {
+        UIEventListener.Get(arrow).onPress = delegate(GameObject go, bool pressed) {
+            Controller.GetInstance().SetDPad(direction, pressed);
+        };
+    }
 
     #region Buttons
     void ActionPause()
@@ -224,6 +246,9 @@ public sealed class ScreenHUD : MonoBehaviour
 
     void OnDestroy()
     {
+        // A control held as the HUD goes is let go.
+        Controller.GetInstance().SetDPad(Vector2.zero, false);
+        Controller.GetInstance().SetGrab(false);
         StoreKitListener.purchaseFailsEvent -= PurchaseFailsDelegate;
         StoreKitListener.purchaseSucceedsEvent -= PurchaseSucceedsDelegate;
     }
