@@ -336,8 +336,8 @@ public class InputCtrl : MonoBehaviour {
         if (_allowInput)
         {
             InControl.InputDevice inputDevice = InControl.InputManager.ActiveDevice;
-            // Pause skips the Consumed check, so consuming "Pause" never blocks it.
-            if ("Pause" == buttonName)
+            // A consumed "Pause" reads false for the rest of the frame, as its readers expect.
+            if ("Pause" == buttonName && !Consumed(buttonName))
             {
                 bRet = (inputDevice.Command.WasPressed ||
                         inputDevice.MenuWasPressed ||
