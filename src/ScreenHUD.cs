@@ -40,6 +40,14 @@ public sealed class ScreenHUD : MonoBehaviour
         };
     }
 
+    /// <summary>
+    /// Shown again (after the freefloat view), the HUD shows the counts left.
+    /// </summary>
+    void OnEnable()
+    {
+        gameObject.BroadcastMessage("OnUpdateInventory", SendMessageOptions.DontRequireReceiver);
+    }
+
     private void ListenToDPad(GameObject arrow, Vector2 direction)
     {
         UIEventListener.Get(arrow).onPress = delegate(GameObject go, bool pressed) {
@@ -99,10 +107,12 @@ public sealed class ScreenHUD : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays the button's tweens from their start, as its press animation would.
+    /// Plays the button's tweens from their start, as its press animation would, and shows the
+    /// counts left.
     /// </summary>
     private void PlayTweens(GameObject button)
     {
+        gameObject.BroadcastMessage("OnUpdateInventory", SendMessageOptions.DontRequireReceiver);
         UITweener[] tweens = button.GetComponents<UITweener>();
         for (int i = 0; i < tweens.Length; i++)
         {
