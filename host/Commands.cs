@@ -29,11 +29,12 @@ public static class Commands
                 break;
             case "press":
             case "hold":
-                KeyCode key = Input.KeyOf(words[1]);
-                if (key == KeyCode.None) { output.WriteLine("no key " + words[1]); break; }
-                Input.Feed(key, true);
+                // KEY+KEY holds several keys together (Space+Left).
+                KeyCode[] keys = words[1].Split('+').Select(Input.KeyOf).ToArray();
+                if (keys.Contains(KeyCode.None)) { output.WriteLine("no key " + words[1]); break; }
+                foreach (KeyCode key in keys) Input.Feed(key, true);
                 Engine.Run(Seconds(words, 2, Engine.FrameTime));
-                Input.Feed(key, false);
+                foreach (KeyCode key in keys) Input.Feed(key, false);
                 Engine.Frame();
                 break;
             case "click":
@@ -56,7 +57,7 @@ public static class Commands
                 Quit();
                 return false;
             default:
-                output.WriteLine("unknown command: " + words[0] + " (wait S, press KEY [S], hold KEY S, click PATH[#N] [S], drag PATH DX DY, show, quit)");
+                output.WriteLine("unknown command: " + words[0] + " (wait S, press KEY[+KEY] [S], hold KEY[+KEY] S, click PATH[#N] [S], drag PATH DX DY, show, quit)");
                 break;
         }
         if (Engine.QuitRequested) { Quit(); return false; }
