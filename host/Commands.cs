@@ -30,20 +30,24 @@ public static class Commands
                 break;
             case "press":
             case "hold":
-                KeyCode key = Input.KeyOf(words[1]);
-                if (key == KeyCode.None) { output.WriteLine("no key " + words[1]); break; }
-                Input.Feed(key, true);
+                // KEY+KEY holds several keys together (Space+Left).
+                KeyCode[] keys = words[1].Split('+').Select(Input.KeyOf).ToArray();
+                if (keys.Contains(KeyCode.None)) { output.WriteLine("no key " + words[1]); break; }
+                foreach (KeyCode key in keys) Input.Feed(key, true);
                 Engine.Run(Seconds(words, 2, Engine.FrameTime));
-                Input.Feed(key, false);
+                foreach (KeyCode key in keys) Input.Feed(key, false);
                 Engine.Frame();
                 break;
             case "click":
             case "drag":
                 bool drag = words[0] == "drag";
-                string path = drag ? string.Join(" ", words.Skip(1).Take(words.Length - 3)) : rest;
+                float held;
+                bool hold = !drag && words.Length > 2 && float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out held);
+                string path = drag || hold ? string.Join(" ", words.Skip(1).Take(words.Length - (drag ? 3 : 2))) : rest;
                 GameObject target = Active(path);
                 if (target == null) { output.WriteLine("no active object " + path); break; }
                 if (drag) UICamera.Drag(target, new Vector2(Seconds(words, words.Length - 2, 0f), Seconds(words, words.Length - 1, 0f)));
+                else if (hold) UICamera.Click(target, () => Engine.Run(Seconds(words, words.Length - 1, 0f)));
                 else UICamera.Click(target);
                 Engine.Frame();
                 break;
@@ -54,7 +58,7 @@ public static class Commands
                 Quit();
                 return false;
             default:
-                output.WriteLine("unknown command: " + words[0] + " (wait S, press KEY [S], hold KEY S, click PATH, drag PATH DX DY, show, quit)");
+                output.WriteLine("unknown command: " + words[0] + " (wait S, press KEY[+KEY] [S], hold KEY[+KEY] S, click PATH[#N] [S], drag PATH DX DY, show, quit)");
                 break;
         }
         if (Engine.QuitRequested) { Quit(); return false; }

@@ -19,11 +19,41 @@ public sealed class ScreenHUD : MonoBehaviour
     public GameObject Diamonds;
     public GameObject TreasureChests;
 
-    // On-screen controls.
+    // On-screen controls: the d-pad's arrows and the grab button move and grab while held.
     public UIWidget DPad;
     public UIWidget GrabButton;
+    public GameObject DPadUp;
+    public GameObject DPadDown;
+    public GameObject DPadLeft;
+    public GameObject DPadRight;
 
     private string _purchaseItem;
+
+    void Start()
+    {
+        ListenToDPad(DPadUp, Vector2.up);
+        ListenToDPad(DPadDown, -Vector2.up);
+        ListenToDPad(DPadLeft, -Vector2.right);
+        ListenToDPad(DPadRight, Vector2.right);
+        UIEventListener.Get(GrabButton.gameObject).onPress = delegate(GameObject go, bool pressed) {
+            Controller.GetInstance().SetGrab(pressed);
+        };
+    }
+
+    /// <summary>
+    /// Shown again (after the freefloat view), the HUD shows the counts left.
+    /// </summary>
+    void OnEnable()
+    {
+        gameObject.BroadcastMessage("OnUpdateInventory", SendMessageOptions.DontRequireReceiver);
+    }
+
+    private void ListenToDPad(GameObject arrow, Vector2 direction)
+    {
+        UIEventListener.Get(arrow).onPress = delegate(GameObject go, bool pressed) {
+            Controller.GetInstance().SetDPad(direction, pressed);
+        };
+    }
 
     #region Buttons
     void ActionPause()
@@ -77,10 +107,12 @@ public sealed class ScreenHUD : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays the button's tweens from their start, as its press animation would.
+    /// Plays the button's tweens from their start, as its press animation would, and shows the
+    /// counts left.
     /// </summary>
     private void PlayTweens(GameObject button)
     {
+        gameObject.BroadcastMessage("OnUpdateInventory", SendMessageOptions.DontRequireReceiver);
         UITweener[] tweens = button.GetComponents<UITweener>();
         for (int i = 0; i < tweens.Length; i++)
         {
@@ -224,6 +256,9 @@ public sealed class ScreenHUD : MonoBehaviour
 
     void OnDestroy()
     {
+        // A control held as the HUD goes is let go.
+        Controller.GetInstance().SetDPad(Vector2.zero, false);
+        Controller.GetInstance().SetGrab(false);
         StoreKitListener.purchaseFailsEvent -= PurchaseFailsDelegate;
         StoreKitListener.purchaseSucceedsEvent -= PurchaseSucceedsDelegate;
     }

@@ -31,7 +31,7 @@ namespace StandIn
         public static bool QuitRequested { get; internal set; }
         public static IList<GameObject> Roots { get { return _roots.AsReadOnly(); } }
 
-        class Invocation { public MonoBehaviour owner; public string method; public float due, repeat; }
+        class Invocation { public Behaviour owner; public string method; public float due, repeat; }
 
         #region Scenes
         public static void RegisterScene(int index, string name, Action build)
@@ -297,7 +297,7 @@ namespace StandIn
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(Behaviour owner, string method, float time, float repeat)
         {
             _invokes.Add(new Invocation { owner = owner, method = method, due = Time.time + time, repeat = repeat });
         }
