@@ -177,7 +177,7 @@ public sealed class ScreenHUD : MonoBehaviour
             {
                 message += "\n" + error;
             }
-            UIController.GetInstance().LoadPopup("STR_TRANSACTION", message, "STR_OK", null, null, false);
+            UIController.GetInstance().LoadPopup("STR_TRANSACTION", message, "STR_OK", null, null, true);
         }
     }
 
