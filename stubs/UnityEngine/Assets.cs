@@ -28,7 +28,7 @@ namespace UnityEngine
             {
                 GameObject view;
                 if (_views.TryGetValue(path, out view)) return view;
-                if (File.Exists(file + ".prefab")) return _views[path] = View.Build(path, true);
+                if (File.Exists(file + ".prefab")) return _views[path] = View.Build(path);
                 if (type == typeof(GameObject)) return null;
             }
             if (any || type == typeof(TextAsset))

@@ -210,8 +210,6 @@ namespace StandIn
             return m;
         }
 
-        internal static bool HasMethod(object target, string name) { return FindMethod(target.GetType(), name) != null; }
-
         /// <summary>Calls a method by name (private too) with no argument or one; exceptions are logged, as Unity does.</summary>
         internal static object Call(object target, string name, object arg)
         {

@@ -37,16 +37,14 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keys, buttons and the pointer as the start feeds them, frame by frame.</summary>
+    /// <summary>Keys and buttons as the start feeds them, frame by frame.</summary>
     public static partial class Input
     {
         static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _fed = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
-        static Vector3 _mouse, _fedMouse;
 
         /// <summary>The start's side: which keys (mouse buttons are Mouse0..) are held from the next frame on.</summary>
         public static void Feed(KeyCode key, bool held) { if (held) _fed.Add(key); else _fed.Remove(key); }
-        public static void FeedPointer(Vector3 position) { _fedMouse = position; }
 
         internal static void BeginFrame()
         {
@@ -54,14 +52,12 @@ namespace UnityEngine
             foreach (KeyCode k in _fed) if (!_held.Contains(k)) _down.Add(k);
             foreach (KeyCode k in _held) if (!_fed.Contains(k)) _up.Add(k);
             _held.Clear(); _held.UnionWith(_fed);
-            mouseDelta = _fedMouse - _mouse;
-            _mouse = _fedMouse;
         }
 
         internal static void Reset() { _held.Clear(); _fed.Clear(); _down.Clear(); _up.Clear(); }
 
-        static Vector3 mouseDelta;
-        public static Vector3 mousePosition { get { return _mouse; } }
+        /// <summary>The start names the objects it clicks, so the pointer stays at the screen's corner.</summary>
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static bool anyKey { get { return _held.Count > 0; } }
         public static bool anyKeyDown { get { return _down.Count > 0; } }
         public static bool GetKey(KeyCode key) { return _held.Contains(key); }
@@ -99,8 +95,6 @@ namespace UnityEngine
             {
                 case "Horizontal": return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
                 case "Vertical": return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
-                case "Mouse X": return mouseDelta.x;
-                case "Mouse Y": return mouseDelta.y;
                 default: return 0f;
             }
         }

@@ -18,13 +18,13 @@ namespace StandIn
     {
         static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
 
-        internal static GameObject Build(string path, bool asset)
+        internal static GameObject Build(string path)
         {
             string file = Path.Combine(ProjectFolder.Resources, path + ".prefab");
             JsonData node = JsonMapper.ToObject(File.ReadAllText(file));
             var pending = new List<KeyValuePair<Component, JsonData>>();
             GameObject root = BuildNode(node, Path.GetFileName(path), pending, path);
-            root._isAsset = asset;
+            root._isAsset = true;
             foreach (var p in pending)
             {
                 if (p.Value != null)
