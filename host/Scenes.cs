@@ -31,6 +31,7 @@ public static class Scenes
         // The UI: its root, the HUD camera that turns input into NGUI's messages, the panel screens go under.
         GameObject uiRoot = new GameObject("UI Root (2D)");
         uiRoot.AddComponent<UIRoot>();
+        uiRoot.AddComponent<DetectLanguage>();
         GameObject hudCamera = Child(uiRoot, "Camera (HUD)");
         hudCamera.AddComponent<Camera>();
         hudCamera.AddComponent<UICamera>();

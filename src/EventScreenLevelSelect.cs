@@ -232,6 +232,7 @@ public sealed class EventScreenLevelSelect : ScreenBase, IScreenLevelSelect
         // One energy is taken here. Update gives it back if the network is down when the countdown
         // ends.
         InventoryConnect.ConsumeItem(TileId.Energy, 1);
+        InventoryConnect.SaveInventory();
 
        twSpendRockfordPos.to = _panels[level].transform.position;
        goSpendRockford.SetActive(true);

@@ -504,8 +504,8 @@ public sealed class ScreenGacha : ScreenBase
 	void UnlockBundle()
 	{
 		UIController.GetInstance().LoadUnlockBundle(_unlockBundle, Localization.Get (_unlockedBundleSet));
-		// Only the set name is cleared, so the next box won't show this bundle's popup again;
-		// _unlockBundle keeps its value.
+		// Cleared, so the next box won't show this bundle's popup again.
+		_unlockBundle = null;
 		_unlockedBundleSet = null;
 	}
 	

@@ -512,6 +512,7 @@ public sealed class ScreenOptions : ScreenBase
 			
 			PlayerPrefs.DeleteAll();
 			StoreKitListener.Reset();
+			Controller.GetInstance().RefreshTotalStars();
 			
 			CharacterManager.GetInstance().Reset();
 

@@ -879,6 +879,7 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 				if(controller.GetPowerUpManager().Use(type))
 				{
 					InventoryConnect.ConsumeItem(type, 1);
+					InventoryConnect.SaveInventory();
 				
 					if(type == TileId.Dynamite && DynamiteTriggerVFX != null)
 					{

@@ -25,7 +25,7 @@ public sealed class WorldInfo : MonoBehaviour, IWorldInfo
 	
 	void Start()
 	{
-		// The back button closes the popup; the handler is removed only in OnPopupClose.
+		// The back button closes the popup.
 		InputCtrl.backPressedEvent += ActionCloseWorldInfo;
 		InventoryConnect = GameObject.Find("/Inventory").GetComponent<Inventory>();	
 	}
@@ -111,6 +111,7 @@ public sealed class WorldInfo : MonoBehaviour, IWorldInfo
 			// swallowed rather than propagated.
 			if(null != transform)
 			{
+				InputCtrl.backPressedEvent -= ActionCloseWorldInfo;
 				InputCtrl.PopWindowFocus(transform);
 				UIController.GetInstance().UnloadWorldInfo();
 			}

@@ -43,6 +43,7 @@ public class EventTests : IDisposable
         Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
         Assert.Equal(UIController.State.InLevelSelect, UIController.GetInstance().currentState);
         Assert.Equal(4, inventory.GetItemCount(TileId.Energy));
+        Assert.Equal(4, PlayerPrefs.GetInt("Energy"));
         Assert.True(inventory.EnergyTimer.IsRunning);
         Assert.NotEqual("", PlayerPrefs.GetString("energy_timer", ""));
 

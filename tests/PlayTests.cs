@@ -131,6 +131,7 @@ public class PlayTests
         Go("Right", 3);
         TestGame.Do("wait 3.5");
         Assert.Equal(new[] { 0, 7, 7, 7 }, new[] { TileId.Dynamite, TileId.StopTime, TileId.Score2x, TileId.FreeFloat }.Select(Bag.GetItemCount));
+        Assert.Equal(new[] { 0, 7, 7, 7 }, new[] { "Dynamite", "StopTime", "Score2x", "FreeFloat" }.Select(k => PlayerPrefs.GetInt(k)));
         TestGame.Do("press 1", "wait 0.1");
         Assert.Contains("Message \"No dynamite left. Buy more?\"", TestGame.Do("show"));
         Assert.Empty(Engine.Errors);

@@ -212,7 +212,11 @@ namespace UnityEngine
 
         /// <summary>The phone platform the game was built for.</summary>
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+        /// <summary>The device's language, from the setting GAME_LANGUAGE (English by default).</summary>
+        public static SystemLanguage systemLanguage
+        {
+            get { SystemLanguage language; return Enum.TryParse(Settings.Get("GAME_LANGUAGE", "English"), out language) ? language : SystemLanguage.Unknown; }
+        }
         public static bool isEditor { get { return false; } }
         public static int targetFrameRate = 30;
         public static string loadedLevelName { get { return Engine.CurrentScene; } }
