@@ -223,6 +223,8 @@ public class ServiceTests : IDisposable
         for (int i = 0; i < 100 && !(File.Exists(track) && File.ReadAllText(track).Contains("\"japanesegarden\"")); i++) System.Threading.Thread.Sleep(20);
         Assert.Contains("\"japanesegarden\"", File.ReadAllText(track));
         Assert.Matches("\"me\",\\s*\"lvl\"\\s*:\\s*\\[\\s*200,", File.ReadAllText(Path.Combine(_parse, "score.json")));
+        // The level's intro shows the ranking of the player and friends.
+        Assert.Matches("lbName \"Ann\"\\s+lbRank \"1\"", TestGame.Do("click Frame", "wait 2", "click Level Container(Clone)#1", "wait 3", "show"));
         Assert.Empty(Engine.Errors);
     }
 
