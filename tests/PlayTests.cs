@@ -258,6 +258,10 @@ public class PlayTests
         Assert.IsType<TileBasic>(On<TileBasic>(6, 2));
         Assert.IsType<TileBasic>(On<TileBasic>(6, 1));
         Assert.Equal(GameController.State.Playing, Game.currentState);
+        // Oni Demons 1 teaches the slide: its overlay starts on the first arrow, right (the d-pad's by default).
+        TestGame.Do("press Tab", "wait 0.2", "click Main/LevelSelect", "wait 1.5", "press Escape", "wait 0.5",
+            "click World Container(Clone)/Frame#4", "wait 0.5", "click Level Container(Clone)#1", "wait 3", "press Tab", "wait 0.5");
+        Assert.Equal("Right", GameObject.Find("Tutorial Slide(Clone)/Dpad").GetComponentsInChildren<UISprite>().Single(s => s.enabled).name);
         Assert.Empty(Engine.Errors);
     }
 
