@@ -160,6 +160,8 @@ public class ServiceTests : IDisposable
         Assert.Equal(UIController.State.InTitle, UIController.GetInstance().currentState);
         TestGame.Do("wait 1", "press Return", "wait 1.5");
         Assert.Equal(UIController.State.InWorldSelect, UIController.GetInstance().currentState);
+        TestGame.Do("press JoystickButton0", "wait 1.5");
+        Assert.Equal(UIController.State.InLevelSelect, UIController.GetInstance().currentState);
         Assert.Empty(Engine.Errors);
     }
 

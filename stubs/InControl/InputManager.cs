@@ -1,17 +1,33 @@
-// Stand-in for the InControl input library: no game pad is attached, so the active device is an
-// idle, unattached one (sticks at rest, nothing pressed).
+// Stand-in for the InControl input library: the active device is an idle, unattached one (sticks at
+// rest); its AnyButton reports the start's keys JoystickButton0..19 while a joystick is attached
+// (GAME_JOYSTICK), and nothing else is pressed.
+using System.Linq;
+using UnityEngine;
+
 namespace InControl
 {
 	public sealed class InputControl
 	{
+		readonly KeyCode[] _aKeys;
+
+		public InputControl(params KeyCode[] aKeys)
+		{
+			_aKeys = aKeys;
+		}
+
+		bool Attached
+		{
+			get { return 0 < Input.GetJoystickNames().Length; }
+		}
+
 		public bool IsPressed
 		{
-			get { return false; }
+			get { return Attached && _aKeys.Any(Input.GetKey); }
 		}
 
 		public bool WasPressed
 		{
-			get { return false; }
+			get { return Attached && _aKeys.Any(Input.GetKeyDown); }
 		}
 	}
 
@@ -42,7 +58,7 @@ namespace InControl
 
 		public TwoAxisInputControl Direction { get; } = new TwoAxisInputControl();
 		public TwoAxisInputControl RightStick { get; } = new TwoAxisInputControl();
-		public InputControl AnyButton { get; } = new InputControl();
+		public InputControl AnyButton { get; } = new InputControl(Enumerable.Range(0, 20).Select(i => KeyCode.JoystickButton0 + i).ToArray());
 		public InputControl LeftTrigger { get; } = new InputControl();
 		public InputControl RightTrigger { get; } = new InputControl();
 		public InputControl LeftBumper { get; } = new InputControl();
