@@ -213,7 +213,7 @@ public class PlayTests
     [Fact]
     public void ResultsCountTheScoreKeepTheBestReplayAndTheLastLevelCompletesTheWorld()
     {
-        Play(6);
+        Play(6, "lcJG_JapaneseGarden0=1");
         for (int run = 0; run < 2; run++)
         {
             Go("Right");
@@ -233,6 +233,10 @@ public class PlayTests
         Assert.Equal(UIController.State.InWorldComplete, State);
         TestGame.Do("click Exit", "wait 2");
         Assert.Equal(UIController.State.InWorldSelect, State);
+        // Japanese Garden 1 paid its three-star gold; Boulder Mountain 1 pays its own.
+        TestGame.Do("click Frame#2", "wait 2", "click Level Container(Clone)#1", "wait 3", "press Tab", "wait 0.5", "press 2", "wait 0.1");
+        Go("Right", 3);
+        Assert.Contains("StarGoldReward", TestGame.Do("wait 4", "show"));
         Assert.Empty(Engine.Errors);
     }
 
