@@ -24,7 +24,7 @@ public class EventTests : IDisposable
 
     public void Dispose()
     {
-        foreach (string name in new[] { "GAME_SERVER_PORT", "GAME_EVENTS", "GAME_ONLINE", "GAME_SERVER" })
+        foreach (string name in new[] { "GAME_SERVER_PORT", "GAME_EVENTS", "GAME_ONLINE", "GAME_SERVER", "GAME_PARSE" })
             Settings.Set(name, "");
     }
 
@@ -32,8 +32,11 @@ public class EventTests : IDisposable
     public void TheEventTileLeadsToItsLevelsWhereALaunchSpendsEnergyGivenBackWhenOffline()
     {
         Serve(start: -1, end: 24, clean: 25);
+        // The backend's tuning row shows the event tile.
+        string parse = Directory.CreateDirectory(Path.ChangeExtension(_events, null)).FullName;
+        Settings.Set("GAME_PARSE", parse);
+        File.WriteAllText(Path.Combine(parse, "tune.json"), ("[" + ServiceTests.Tune("A", 0, true) + "," + ServiceTests.Tune("B", 0, true) + "]").Replace('\'', '"'));
         TestGame.Boot();
-        scVars.bShowEvents = true;   // as the backend's tuning says
         string world = TestGame.Do("wait 3", "press Return", "wait 3", "show");
         Assert.Contains("\"Event ends in\"", world);
         Assert.Contains("Count \"00:23:59:", world);

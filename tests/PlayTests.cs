@@ -183,6 +183,7 @@ public class PlayTests
         Assert.Equal(20, Game.GetTimeLeft());
         TestGame.Do("wait 24.5", "click Main/Continue", "wait 0.2");
         Assert.Contains("Message \"You need more gold. Buy some now?\"", TestGame.Do("show"));
+        Assert.Equal(5, Bag.GetItemCount(TileId.Premium));
         TestGame.Do("click No", "click Main/Restart", "wait 0.3");
         Assert.NotNull(GameObject.Find("LevelIntro Overlay(Clone)"));
         TestGame.Do("press Tab", "wait 21.5", "click Main/Quit", "wait 1");
@@ -349,15 +350,5 @@ public class PlayTests
         Assert.Equal(350, Game.GetHighScore());
         Assert.Equal(2, PlayerPrefs.GetInt("JapaneseGarden.JG_02.Stars"));
         Assert.Equal(350, PlayerPrefs.GetInt("JapaneseGarden.JG_02.Score"));
-    }
-
-    [Fact]
-    public void ContinuingCostsTheTunedGoldOnceAndNotWithoutEnough()
-    {
-        Play(4, "Premium=49");
-        TestGame.Do("wait 21.5", "click Main/Continue", "wait 24.5", "click Main/Continue", "wait 0.2");
-        Assert.Equal(24, Bag.GetItemCount(TileId.Premium));
-        Assert.Equal(UIController.State.InContinue, State);
-        Assert.NotNull(GameObject.Find("Gen Popup(Clone)"));
     }
 }

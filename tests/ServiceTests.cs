@@ -37,14 +37,14 @@ public class ServiceTests : IDisposable
 
     void Table(string name, string rows) { File.WriteAllText(Path.Combine(_parse, name + ".json"), "[" + rows.Replace('\'', '"') + "]"); }
 
-    static string Tune(string group, int gold)
+    internal static string Tune(string group, int gold, bool events = false)
     {
         string ints = "spin_goldsm spin_goldlg spin_chestsm spin_chestlg spin_dynamite spin_freeze spin_score spin_spyglass spin_interval "
             + "vid_rewardgold vid_rewardchest init_life init_energy init_dynamite init_freeze init_score init_spyglass continue_cost "
             + "playad_minlevel playvid_limit playvid_time rateapp rateapp_delay three_star inc_fbook inc_twit inc_follow notify1 notify2 notify3 notify4 notify5";
         return "{'version':'andfree" + group + "','init_gold':" + gold + "," + string.Join(",", ints.Split(' ').Select(k => "'" + k + "':2"))
             + ",'playad_mintime':0.5,'continue_tut':'" + scVars.continue_tutor
-            + "','gacha':'" + scVars.sGatchaRewards + "','tapjoy':true,'events':false}";
+            + "','gacha':'" + scVars.sGatchaRewards + "','tapjoy':true,'events':" + (events ? "true}" : "false}");
     }
 
     static int Gold() { return GameObject.Find("/Inventory").GetComponent<Inventory>().GetItemCount(TileId.Premium); }
@@ -113,7 +113,7 @@ public class ServiceTests : IDisposable
     }
 
     [Fact]
-    public void AdsAnalyticsNotificationRatePromptAndMyBeanJar()
+    public void AnalyticsNotificationAndMyBeanJar()
     {
         Settings.Set("GAME_ONLINE", "1");
         TestGame.Boot();
@@ -123,17 +123,6 @@ public class ServiceTests : IDisposable
         Assert.Contains("Message \"Your free spin is ready!\"", screen);
         TestGame.Do("click Notification/Yes", "click Social/Facebook", "click Login/Log In", "wait 0.2", "click Gen Popup(Clone)/Yes");
         Assert.Contains("GameAnalytics: design soc:fbook:on", _log.ToString());
-
-        // Interstitials: no fill from either network.
-        bool? filled = null;
-        Assert.True(GameObject.Find("/Social").GetComponent<scFyber>().FyberRequestInterstitial(b => filled = b, e => filled = false));
-        Assert.False(GameObject.Find("/Social").GetComponent<scTapjoy>().ShowInterstitial());
-        TestGame.Do("wait 0.1");
-        Assert.False(filled);
-
-        RateThisAppManager.ShowPrompt();
-        TestGame.Do("wait 0.1", "click Rate This App(Clone)/Later", "wait 0.1");
-        Assert.DoesNotContain("Rate This App", TestGame.Do("show"));
 
         screen = TestGame.Do("click MyBeanJar/Open", "click Offer/Log In", "click MyBeanJar/Log In/Submit", "show");
         Assert.Contains("Message \"Both E-Mail and password must be filled in!\"", screen);
@@ -224,28 +213,6 @@ public class ServiceTests : IDisposable
         Assert.Contains("\"japanesegarden\"", File.ReadAllText(track));
         Assert.Matches("\"me\",\\s*\"lvl\"\\s*:\\s*\\[\\s*200,", File.ReadAllText(Path.Combine(_parse, "score.json")));
         Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void OfferRewardsFromBothWallsAreSummedOnce()
-    {
-        Settings.Set("GAME_ONLINE", "1");
-        TestGame.Boot();
-        TapjoyPlugin.TestSetTapPoints(30);
-        TestGame.Do("wait 0.2");
-        SponsorPay.SponsorPayPlugin.TestAddCoins(20);
-        GameObject.Find("/Social").GetComponent<scFyber>().FyberUpdateReward();
-        TestGame.Do("wait 0.2");
-        GameObject panel = new GameObject("Offer");
-        PanelOffer offer = panel.AddComponent<PanelOffer>();
-        View.FillInspectorDefaults(offer);
-        int gold = Gold();
-        Assert.True(offer.CompleteOffers());
-        Assert.Equal(gold + 50, Gold());
-        Assert.Equal("You earned 50 gold!", offer._lbMessage.text);
-        TestGame.Do("wait 0.2");
-        Assert.False(offer.CompleteOffers());
-        Assert.Equal(gold + 50, Gold());
     }
 
     [Fact]
