@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	public enum ClickNotification { None, Always, BasedOnDelta }
+	public enum ClickNotification { None, Always }
 
 	/// <summary>The state of one touch (id 0 and up) or mouse button (-1 left, -2 right, -3 middle).</summary>
 	public class MouseOrTouch

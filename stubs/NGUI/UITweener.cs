@@ -5,9 +5,6 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once }
-
-	public Style style = Style.Once;
 	public float duration = 1f;
 	public float delay;
 	public bool ignoreTimeScale = true;

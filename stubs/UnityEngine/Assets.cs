@@ -57,7 +57,6 @@ namespace UnityEngine
         public TextAsset() : this(new byte[0]) { }
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
         public string text { get { return new UTF8Encoding(false).GetString(_bytes).TrimStart('\uFEFF'); } }
-        public byte[] bytes { get { return _bytes; } }
     }
 
     public partial class Texture : Object
@@ -71,12 +70,10 @@ namespace UnityEngine
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height) { }
         /// <summary>Keeps the encoded image's bytes; a PNG's size is read from its header.</summary>
         public bool LoadImage(byte[] data)
         {
-            encoded = data;
             if (data != null && data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
             {
                 width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
@@ -84,33 +81,25 @@ namespace UnityEngine
             }
             return data != null && data.Length > 0;
         }
-        public byte[] EncodeToPNG() { return encoded ?? new byte[0]; }
-        public void Apply() { }
-        internal byte[] encoded;
     }
 
-    public partial class AudioClip : Object { public float length; }
-    public partial class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
+    public partial class AudioClip : Object { }
+    public partial class Shader : Object { }
     public partial class Material : Object
     {
         public Shader shader;
         public Color color = Color.white;
         public Texture mainTexture;
-        public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
         public void SetColor(string property, Color value) { color = value; }
         public void SetFloat(string property, float value) { }
         public void SetTexture(string property, Texture value) { mainTexture = value; }
     }
     public partial class Sprite : Object { }
-    public partial class Mesh : Object { }
 
     public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
     }
 
     public sealed partial class WaitForSeconds : YieldInstruction
@@ -118,8 +107,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed partial class WaitForEndOfFrame : YieldInstruction { }
-    public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 
     /// <summary>A web request run on the thread pool; file:// URLs are read from disk. isDone once answered.</summary>
     public partial class WWW : IDisposable
@@ -131,7 +118,6 @@ namespace UnityEngine
         public string error { get; private set; }
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -166,7 +152,6 @@ namespace UnityEngine
         public bool isDone { get { return _task.IsCompleted || _task.Wait(TimeSpan.FromSeconds(Engine.FrameTime)); } }
         public byte[] bytes { get { return isDone ? _bytes ?? new byte[0] : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public Texture2D texture { get { Texture2D t = new Texture2D(); t.LoadImage(bytes); return t; } }
         public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
         public void Dispose() { }
     }
@@ -180,15 +165,11 @@ namespace UnityEngine
     public partial class MeshRenderer : Renderer { }
     public partial class SkinnedMeshRenderer : Renderer { }
     public partial class Collider : Component { public bool enabled = true; }
-    public partial class BoxCollider : Collider { public Vector3 size = Vector3.one, center; }
 
     public partial class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float orthographicSize = 5f;
-        public bool orthographic;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public static Camera main { get { return Object.FindObjectsOfType(typeof(Camera)).OfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); } }
         /// <summary>A plain perspective mapping of the screen onto the plane at the given depth, centred on the camera.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
@@ -207,11 +188,10 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool loop, mute;
+        public bool loop;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void PlayDelayed(float delay) { Play(); }
-        public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
@@ -234,7 +214,7 @@ namespace UnityEngine
                 if (e.trigger == name)
                 {
                     _due.Add(new KeyValuePair<float, string>(Time.time + e.time, e.function));
-                    StandIn.Engine.AddInvoke(this, "FireClipEvents", e.time, -1f);
+                    StandIn.Engine.AddInvoke(this, "FireClipEvents", e.time);
                 }
         }
         void FireClipEvents()
@@ -245,13 +225,9 @@ namespace UnityEngine
                 gameObject.SendMessageUpwards(e.Value, SendMessageOptions.DontRequireReceiver);
             }
         }
-        public void ResetTrigger(string name) { _parameters.Remove(name); }
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }
         public void SetInteger(string name, int value) { _parameters[name] = value; }
-        public bool GetBool(string name) { object v; return _parameters.TryGetValue(name, out v) && v is bool b && b; }
-        public float GetFloat(string name) { object v; return _parameters.TryGetValue(name, out v) && v is float f ? f : 0f; }
-        public int GetInteger(string name) { object v; return _parameters.TryGetValue(name, out v) && v is int i ? i : 0; }
     }
 
     /// <summary>Keeps its play state; emits nothing.</summary>
@@ -264,7 +240,6 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
         public void Clear() { }
         public bool IsAlive(bool withChildren) { return isPlaying && Time.time - _started < duration + startLifetime; }
-        public bool IsAlive() { return IsAlive(true); }
         float _started;
     }
 }

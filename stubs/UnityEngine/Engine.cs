@@ -31,7 +31,7 @@ namespace StandIn
         public static bool QuitRequested { get; internal set; }
         public static IList<GameObject> Roots { get { return _roots.AsReadOnly(); } }
 
-        class Invocation { public Behaviour owner; public string method; public float due, repeat; }
+        class Invocation { public Behaviour owner; public string method; public float due; }
 
         #region Scenes
         public static void RegisterScene(int index, string name, Action build)
@@ -242,7 +242,7 @@ namespace StandIn
         #region Coroutines and Invoke
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
         {
-            Coroutine c = new Coroutine { owner = owner, method = method, root = routine };
+            Coroutine c = new Coroutine { owner = owner, method = method };
             c.stack.Push(routine);
             _coroutines.Add(c);
             Step(c);
@@ -295,17 +295,9 @@ namespace StandIn
             }
         }
 
-        internal static void AddInvoke(Behaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(Behaviour owner, string method, float time)
         {
-            _invokes.Add(new Invocation { owner = owner, method = method, due = Time.time + time, repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            _invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Any(i => i.owner == owner && i.method == method);
+            _invokes.Add(new Invocation { owner = owner, method = method, due = Time.time + time });
         }
         #endregion
 
@@ -328,8 +320,8 @@ namespace StandIn
                 if (b._started && Live(b)) Call(b, "Update", null);
             foreach (Invocation i in _invokes.Where(i => Time.time >= i.due - 1e-4f).ToList())
             {
-                if (i.repeat >= 0f) i.due += Mathf.Max(i.repeat, FrameTime); else _invokes.Remove(i);
-                if (i.owner) Call(i.owner, i.method, null); else _invokes.Remove(i);
+                _invokes.Remove(i);
+                if (i.owner) Call(i.owner, i.method, null);
             }
             foreach (Coroutine c in _coroutines.ToList())
                 if (!c.owner) { c.done = true; _coroutines.Remove(c); } else Step(c);

@@ -45,7 +45,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null, null); }
 
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).OfType<T>().FirstOrDefault(); }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -96,7 +95,6 @@ namespace UnityEngine
             }
         }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -143,8 +141,6 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
@@ -153,16 +149,12 @@ namespace UnityEngine
         {
             if (activeInHierarchy) Engine.Send(this, method, value);
         }
-        public void SendMessageUpwards(string method) { SendMessageUpwards(method, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string method, object value) { SendMessageUpwards(method, value, SendMessageOptions.RequireReceiver); }
         public void SendMessageUpwards(string method, SendMessageOptions options) { SendMessageUpwards(method, null, options); }
         public void SendMessageUpwards(string method, object value, SendMessageOptions options)
         {
             for (Transform t = _transform; t != null; t = t._parent)
                 if (t.gameObject.activeInHierarchy) Engine.Send(t.gameObject, method, value);
         }
-        public void BroadcastMessage(string method) { BroadcastMessage(method, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string method, object value) { BroadcastMessage(method, value, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string method, SendMessageOptions options) { BroadcastMessage(method, null, options); }
         public void BroadcastMessage(string method, object value, SendMessageOptions options)
         {
@@ -186,36 +178,24 @@ namespace UnityEngine
         public GameObject gameObject { get { return _gameObject; } }
         public Transform transform { get { return _gameObject._transform; } }
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-        public bool CompareTag(string t) { return _gameObject.tag == t; }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
 
         public Renderer renderer { get { return _gameObject.renderer; } }
         public Camera camera { get { return _gameObject.camera; } }
         public ParticleSystem particleSystem { get { return _gameObject.particleSystem; } }
-        public Collider collider { get { return _gameObject.collider; } }
-        public AudioSource audio { get { return _gameObject.audio; } }
 
         public void SendMessage(string method) { _gameObject.SendMessage(method); }
-        public void SendMessage(string method, object value) { _gameObject.SendMessage(method, value); }
         public void SendMessage(string method, SendMessageOptions options) { _gameObject.SendMessage(method, options); }
         public void SendMessage(string method, object value, SendMessageOptions options) { _gameObject.SendMessage(method, value, options); }
-        public void SendMessageUpwards(string method) { _gameObject.SendMessageUpwards(method); }
-        public void SendMessageUpwards(string method, object value) { _gameObject.SendMessageUpwards(method, value); }
-        public void SendMessageUpwards(string method, SendMessageOptions options) { _gameObject.SendMessageUpwards(method, options); }
         public void SendMessageUpwards(string method, object value, SendMessageOptions options) { _gameObject.SendMessageUpwards(method, value, options); }
-        public void BroadcastMessage(string method) { _gameObject.BroadcastMessage(method); }
-        public void BroadcastMessage(string method, object value) { _gameObject.BroadcastMessage(method, value); }
         public void BroadcastMessage(string method, SendMessageOptions options) { _gameObject.BroadcastMessage(method, options); }
-        public void BroadcastMessage(string method, object value, SendMessageOptions options) { _gameObject.BroadcastMessage(method, value, options); }
     }
 
     public partial class Behaviour : Component
@@ -234,7 +214,6 @@ namespace UnityEngine
             }
         }
         internal void SetEnabledQuietly(bool value) { _enabled = value; }
-        public bool isActiveAndEnabled { get { return _enabled && _gameObject.activeInHierarchy; } }
     }
 
     public partial class MonoBehaviour : Behaviour
@@ -247,23 +226,14 @@ namespace UnityEngine
             return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.method == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.root == routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
     }
 
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal string method;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Func<bool> ready;
         internal bool done;

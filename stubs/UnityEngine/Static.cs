@@ -41,41 +41,33 @@ namespace UnityEngine
     public static partial class Input
     {
         static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _fed = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
 
         /// <summary>The start's side: which keys (mouse buttons are Mouse0..) are held from the next frame on.</summary>
         public static void Feed(KeyCode key, bool held) { if (held) _fed.Add(key); else _fed.Remove(key); }
 
         internal static void BeginFrame()
         {
-            _down.Clear(); _up.Clear();
+            _down.Clear();
             foreach (KeyCode k in _fed) if (!_held.Contains(k)) _down.Add(k);
-            foreach (KeyCode k in _held) if (!_fed.Contains(k)) _up.Add(k);
             _held.Clear(); _held.UnionWith(_fed);
         }
 
-        internal static void Reset() { _held.Clear(); _fed.Clear(); _down.Clear(); _up.Clear(); }
+        internal static void Reset() { _held.Clear(); _fed.Clear(); _down.Clear(); }
 
         /// <summary>The start names the objects it clicks, so the pointer stays at the screen's corner.</summary>
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static bool anyKey { get { return _held.Count > 0; } }
-        public static bool anyKeyDown { get { return _down.Count > 0; } }
         public static bool GetKey(KeyCode key) { return _held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
-        public static bool GetKey(string name) { return GetKey(KeyOf(name)); }
         public static bool GetKeyDown(string name) { return GetKeyDown(KeyOf(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(KeyOf(name)); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         /// <summary>The joysticks attached: the one the setting GAME_JOYSTICK names, none when unset.</summary>
         public static string[] GetJoystickNames() { string pad = Settings.Get("GAME_JOYSTICK"); return pad == null ? new string[0] : new[] { pad }; }
-        public static void ResetInputAxes() { _down.Clear(); _up.Clear(); _held.Clear(); }
+        public static void ResetInputAxes() { _down.Clear(); _held.Clear(); }
 
         /// <summary>Buttons as a default input setup names them.</summary>
         public static bool GetButton(string name) { return ButtonKeys(name).Any(GetKey); }
-        public static bool GetButtonDown(string name) { return ButtonKeys(name).Any(GetKeyDown); }
         static KeyCode[] ButtonKeys(string name)
         {
             switch (name)
@@ -175,7 +167,6 @@ namespace UnityEngine
         public static void DeleteAll() { Values.Clear(); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int fallback) { object v; return Values.TryGetValue(key, out v) && v is int i ? i : fallback; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float fallback) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : fallback; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string fallback) { object v; return Values.TryGetValue(key, out v) && v is string s ? s : fallback; }
@@ -213,9 +204,7 @@ namespace UnityEngine
         /// <summary>The phone platform the game was built for.</summary>
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static bool isEditor { get { return false; } }
         public static int targetFrameRate = 30;
-        public static string loadedLevelName { get { return Engine.CurrentScene; } }
 
         /// <summary>Reachable when the setting GAME_ONLINE is 1.</summary>
         public static NetworkReachability internetReachability
@@ -224,8 +213,6 @@ namespace UnityEngine
         }
 
         public static void LoadLevel(int index) { Engine.RequestScene(index); }
-        public static void LoadLevel(string name) { Engine.RequestScene(name); }
-        public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestScene(index); }
         public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestScene(name); }
         public static void Quit() { Engine.QuitRequested = true; }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
@@ -238,10 +225,7 @@ namespace UnityEngine
     public static partial class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogException(Exception e) { Engine.LogError(e); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
     }
 
     public static partial class Screen
