@@ -33,9 +33,8 @@ public class EventTests : IDisposable
     {
         Serve(start: -1, end: 24, clean: 25);
         // The backend's tuning row shows the event tile.
-        string parse = Directory.CreateDirectory(Path.ChangeExtension(_events, null)).FullName;
-        Settings.Set("GAME_PARSE", parse);
-        File.WriteAllText(Path.Combine(parse, "tune.json"), ("[" + ServiceTests.Tune("A", 0, true) + "," + ServiceTests.Tune("B", 0, true) + "]").Replace('\'', '"'));
+        Settings.Set("GAME_PARSE", Directory.CreateDirectory(Path.ChangeExtension(_events, null)).FullName);
+        ServiceTests.Table("tune", ServiceTests.Tune("A", 0, true) + "," + ServiceTests.Tune("B", 0, true));
         TestGame.Boot();
         string world = TestGame.Do("wait 3", "press Return", "wait 3", "show");
         Assert.Contains("\"Event ends in\"", world);

@@ -35,7 +35,8 @@ public class ServiceTests : IDisposable
 
     static object Copy(object value) { return value is Array a ? a.Clone() : value; }
 
-    void Table(string name, string rows) { File.WriteAllText(Path.Combine(_parse, name + ".json"), "[" + rows.Replace('\'', '"') + "]"); }
+    /// <summary>Writes a backend table into the GAME_PARSE folder.</summary>
+    internal static void Table(string name, string rows) { File.WriteAllText(Path.Combine(Settings.Get("GAME_PARSE"), name + ".json"), "[" + rows.Replace('\'', '"') + "]"); }
 
     internal static string Tune(string group, int gold, bool events = false)
     {
