@@ -60,6 +60,7 @@ public class CharacterManager : MonoBehaviour
         if ( _instance != null && _instance != this )
         {
             Destroy( this.gameObject );
+            return;
         }
         _instance = this;
     }

@@ -109,6 +109,7 @@ public class EventManager : MonoBehaviour
 	{
 		if ((_instance != null) && (_instance != this)) {
 			GameObject.Destroy (gameObject);
+			return;
 		}
 
 		_instance = this;

@@ -57,6 +57,7 @@ public class GachaManager : MonoBehaviour
 		if((_instance != null)&&(_instance != this))
 		{
 			GameObject.Destroy(this.gameObject);
+			return;
 		}
 		
 		_instance = this;

@@ -21,6 +21,7 @@ public class InputCtrl : MonoBehaviour {
         // events.
         if(_instance != null && _instance != this) {
             Destroy(gameObject);
+            return;
         }
         _instance = this;
         // mConsumed is static but is created here. Consume and Consumed fail with a null list

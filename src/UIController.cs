@@ -128,8 +128,9 @@ public class UIController : FiniteStateMachine<UIController.State> {
     protected void Awake() {
         if (_instance != null && _instance != this) {
             Destroy(this.gameObject);
+        } else {
+            _instance = this;
         }
-        _instance = this;
 
         Destroy(goEditorCamera);
     }

@@ -33,11 +33,11 @@ public class VFXPoolManager : MonoBehaviour
 	//-----------------------------------------------    
 	protected void Awake()
 	{
-		// A second instance destroys its GameObject, but the assignment below still points
-		// _instance at it.
+		// A second instance destroys its GameObject and leaves _instance as it is.
 		if ((_instance != null) && (_instance != this))
 		{
 			Destroy(gameObject);
+			return;
 		}
 		_instance = this;		
 	}
