@@ -421,7 +421,7 @@ public class GachaManager : MonoBehaviour
 				continue;
 			}
 
-			if( !forcePowerUp && !forceCurrency )
+			if( (_mysteryBox.charms[i].type & MysteryBox.BoxAttribute.NOLIMIT) == 0 )
 			{
 				if( GetCharmsCollected( _mysteryBox.charms[i].ID ) < _mysteryBox.charms[i].totalAvailable )
 				{
