@@ -171,7 +171,7 @@ public sealed class Inventory : MonoBehaviour
                             // fillCounter is 2 and remainTime is 150. The saved stamp moves
                             // forward by 600, so the partial interval carries over.
                             var fillCounter = diffTime / EventManager.GetInstance().Event.energyRefreshTime;
-                            if (_inventory[TileId.Energy] + fillCounter >= iStartEnergyAmount)
+                            if (_inventory[TileId.Energy] + fillCounter * EventManager.GetInstance().Event.energyRefreshCount >= iStartEnergyAmount)
                             {// max Energy
                                 _inventory[TileId.Energy] = iStartEnergyAmount;
                                 // Full energy needs no timer, so the saved stamp is deleted.

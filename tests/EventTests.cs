@@ -125,6 +125,14 @@ public class EventTests : IDisposable
         inventory.LoadEnergyTimer(now + 60 * minutes);
         Assert.Equal(5, inventory.GetItemCount(TileId.Energy));
         Assert.False(PlayerPrefs.HasKey("energy_timer"));
+
+        // Two energy a refill: two refills from 2 stop at the maximum.
+        EventManager.GetInstance().Event.energyRefreshCount = 2;
+        inventory.ConsumeItem(TileId.Energy, 3);
+        inventory.EnergyTimer.Stop();
+        PlayerPrefs.SetString("energy_timer", (now - 12 * minutes).ToString());
+        inventory.LoadEnergyTimer(now);
+        Assert.Equal(5, inventory.GetItemCount(TileId.Energy));
         Assert.Empty(Engine.Errors);
     }
 
