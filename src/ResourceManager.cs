@@ -12,7 +12,7 @@ public sealed class ResourceManager
 		// The fallback path drops the extension because Resources lookups take names without one;
 		// a name with no dot makes LastIndexOf return -1 and Remove throw.
 		string resourcesPath = filePath.Remove(filePath.LastIndexOf('.'));
-		return File.Exists( internalPath ) || File.Exists( resourcesPath );
+		return File.Exists( internalPath ) || null != Resources.Load( resourcesPath, typeof(TextAsset) );
 	}
 	
 	public static TextReader LoadText( string filePath ) 
