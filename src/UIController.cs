@@ -1081,14 +1081,14 @@ public class UIController : FiniteStateMachine<UIController.State> {
     /// instantiated.
     /// </summary>
     public void LoadContinue() {
-        bool            ranOutOfTime = GameController.GetInstance().GetTimeLeft() > 0;
+        bool            died = GameController.GetInstance().GetTimeLeft() > 0;
 
 		if("EventDungeon" == MainController.GetLevelFlow().name) {
 			ContinuePrefab              = (GameObject)Resources.Load("UI/Prefabs/Event - Continue",    typeof(GameObject));
-            ContinuePrefab.GetComponent<EventContinue>().SetCauseOfDeath(ranOutOfTime);
+            ContinuePrefab.GetComponent<EventContinue>().SetCauseOfDeath(died);
         } else {
 			ContinuePrefab              = (GameObject)Resources.Load("UI/Prefabs/Continue",    typeof(GameObject));
-            ContinuePrefab.GetComponent<Continue>().SetCauseOfDeath(ranOutOfTime);
+            ContinuePrefab.GetComponent<Continue>().SetCauseOfDeath(died);
         }
 
         ContinueScreen              = NGUITools.AddChild(RootPanel.gameObject, ContinuePrefab);
