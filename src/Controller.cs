@@ -51,6 +51,7 @@ public class Controller : MonoBehaviour {
         if ( _instance != null && _instance != this )
         {
             Destroy( this.gameObject );
+            return;
         }
         _instance = this;
 
