@@ -49,8 +49,8 @@ public sealed class GameServiceIcons : MonoBehaviour
 		// If the player is currently signing in to google, make sure the UI reflects it
 		if ( PlayerPrefs.GetInt( "UseGPG" ) == 1 )
 		{
-			// A stored value of 1 shows the spinner until that service reports a login. A missing
-			// key reads as 0 and shows none.
+			// A stored value of 1 shows the spinner until that service reports a login (Google: or
+			// its login ends). A missing key reads as 0 and shows none.
 			_isSigningInGoogle = true;
 		}
 		if ( PlayerPrefs.GetInt( "UseGC" ) == 1 )
@@ -123,6 +123,11 @@ public sealed class GameServiceIcons : MonoBehaviour
 		        	_isSigningInGoogle = false;
 		        	UpdateButtons();
 		        }
+		        else if( !scGoogle.bGoogleLoginInProgress )
+		        {
+		        	// The login failed or was cancelled: the spinner goes and the button works again.
+		        	_isSigningInGoogle = false;
+		        }
 		        
 		        // and show the spinner...
 		        goGoogleSpinner.SetActive( true );
@@ -179,7 +184,7 @@ public sealed class GameServiceIcons : MonoBehaviour
 	            if( scGoogle.bGoogleSessionIsLoggedIn == false )
 	            {
 	            	scGoogle.GoogleLogin();
-	            	// This flag keeps the spinner on until bGoogleSessionIsLoggedIn turns true.
+	            	// This flag keeps the spinner on until the login succeeds or ends.
 	            	_isSigningInGoogle = true;
 		        }
 		        else

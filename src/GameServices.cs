@@ -81,6 +81,14 @@ public sealed class GameServices : MonoBehaviour
 		}
     }
 
+    // The events are static, so the handlers Start added are removed when this object goes.
+    void OnDestroy ()
+    {
+        Prime31.GPGManager.authenticationSucceededEvent -= gameServicesAuthenticated;
+        Prime31.GPGManager.authenticationFailedEvent -= gameServicesFailedToAuthenticate;
+        Prime31.GPGManager.userSignedOutEvent -= SignedOut;
+    }
+
     #endregion
 
     #region ACTION HANDLERS

@@ -61,13 +61,18 @@ public sealed class scAmazon : MonoBehaviour
 		// already logged in. We just quietly do nothing
 		// if this is called and the player isn't logged in.
 		bool retVal = false;
-		// Clearing only the init flag leaves the logged-in state untouched, and the result is
-		// always false.
 		if( _bLoggedIn || _bIsLoggingIn )
 		{
 			scGameAnalytics.GAnaEventWithTimeElapsed("soc:amazon:off");
 
 			_bIsInitialized = false;
+			_bIsLoggingIn = false;
+			_bLoggedIn = false;
+
+			// Stops Start signing in again automatically on the next launch.
+			PlayerPrefs.SetInt("UseAGC", 0);
+			PlayerPrefs.Save();
+			retVal = true;
 		}
 		
 		return retVal;

@@ -621,10 +621,6 @@ public class scFacebook : MonoBehaviour {
 				string[] aStringSplit;
 				string[] aStringAllScores=objParse.ParseGetAllPlayerScores(sWorld,sLevel);
 				if(null!=aStringAllScores){
-					// This reset happens only on this branch. The counting loop below adds to the
-					// count on every call, so the value carries over otherwise.
-					iFacebookFriendCount=0;
-
 					if(0<aStringAllScores.Length){
 
 						for(int i=0;i<aStringAllScores.Length;i++){
@@ -653,11 +649,10 @@ public class scFacebook : MonoBehaviour {
 						for(int i=0;i<oFacebookLoadedFriends.Length;i++){
 							if(oFacebookLoadedFriends[i].bIsMe){
 								// Moves the player above everyone tied with them, swapping one
-								// step at a time. The j>0 bound means the player never passes
-								// index 0.
-								for(int j=(i-1);j>0 && oFacebookLoadedFriends[i].iScore==oFacebookLoadedFriends[j].iScore;j--){
-									stFacebookFriend temp=oFacebookLoadedFriends[i];
-									oFacebookLoadedFriends[i]=oFacebookLoadedFriends[j];
+								// step at a time, up to index 0.
+								for(int j=(i-1);j>=0 && oFacebookLoadedFriends[i].iScore==oFacebookLoadedFriends[j].iScore;j--){
+									stFacebookFriend temp=oFacebookLoadedFriends[j+1];
+									oFacebookLoadedFriends[j+1]=oFacebookLoadedFriends[j];
 									oFacebookLoadedFriends[j]=temp;
 								}
 
@@ -669,6 +664,7 @@ public class scFacebook : MonoBehaviour {
 			}
 
 			//additionally, mark the players who are not qualified for the leaderboard...
+			iFacebookFriendCount=0;
 			for(int i=0;i<oFacebookLoadedFriends.Length;i++){
 				// Ranks are 1-based positions in the sorted array. Tied scores still get different
 				// ranks.
@@ -678,12 +674,12 @@ public class scFacebook : MonoBehaviour {
 				}
 			}
 
-			// Fewer than 15 players with scores means the whole list is shown. For example, 3
-			// scorers in a list of 10 shows all 10 rows.
+			// Fewer than 15 players with scores means the whole list is shown, up to 15 rows. For
+			// example, 3 scorers in a list of 10 shows all 10 rows.
 			if(15>iFacebookFriendCount){
 				iFacebookFriendCount=oFacebookLoadedFriends.Length;
 			}
-			else if(15<iFacebookFriendCount){
+			if(15<iFacebookFriendCount){
 				iFacebookFriendCount=15;
 			}
 

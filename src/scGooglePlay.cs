@@ -56,8 +56,8 @@ public sealed class scGooglePlay : MonoBehaviour
 	
 	public bool GoogleInit()
 	{
-		// Runs only once and only when the network is up. Offline it returns false, so the call
-		// can be retried later.
+		// Runs once per sign-out (GoogleLogout clears the flag) and only when the network is up.
+		// Offline it returns false, so the call can be retried later.
 		if(scNetConnetced.GetState() && !bIsInitialized){
 			bIsInitialized=true;
 			
@@ -99,9 +99,9 @@ public sealed class scGooglePlay : MonoBehaviour
 	
 	public void GoogleLogin()
 	{
-		// The in-progress flag blocks a second login while one is pending. GoogleInit runs here so
-		// login also works when Start was offline.
-		if(!bGoogleSessionIsLoggedIn && !bGoogleLoginInProgress && GoogleInit() && scNetConnetced.GetState()){
+		// The in-progress flag blocks a second login while one is pending. GoogleInit runs here first
+		// so login also works when Start was offline, and a login it starts itself blocks this one.
+		if(GoogleInit() && !bGoogleSessionIsLoggedIn && !bGoogleLoginInProgress && scNetConnetced.GetState()){
 			scGameAnalytics.GAnaEventWithTimeElapsed("soc:googleplay:on");
 			
 			// The opt-in is saved before the result arrives, so the next launch retries even if
@@ -267,6 +267,8 @@ public sealed class scGooglePlay : MonoBehaviour
 		scGameAnalytics.GAnaEventWithTimeElapsed("soc:googleplay:off");
 		
 		// Removes the same handlers that GoogleInit added, so no callbacks arrive after logout.
+		// The next login runs GoogleInit again, which adds them back.
+		bIsInitialized=false;
 		if(bGoogleEventsAreRegistered){
 			bGoogleEventsAreRegistered=false;
 			

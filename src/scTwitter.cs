@@ -110,6 +110,7 @@ public sealed class scTwitter : MonoBehaviour
             // Delayed build up to test login check
             // - This reduces the web calls
             fTwitterCheckLoginTimer -= Time.unscaledDeltaTime;
+            fLoginTimer -= Time.unscaledDeltaTime;
             if (0.0f > fTwitterCheckLoginTimer)
             {
                 fTwitterCheckLoginTimer = fTwitterCheckLoginTimerIncrement;
@@ -123,9 +124,7 @@ public sealed class scTwitter : MonoBehaviour
                         TwitterEventLoginSucceeded(string.Empty);
                     }
 
-                    // This counts down by one frame's time per check, not by seconds passed, so
-                    // the 20 is not a time in seconds.
-                    fLoginTimer -= Time.deltaTime;
+                    // The limit counts down every frame above and is looked at on each check.
                     if (0.0f > fLoginTimer)
                     {
                         // Timeout login check

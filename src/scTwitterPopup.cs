@@ -136,6 +136,7 @@ public sealed class scTwitterPopup : MonoBehaviour
             goContainer.SetActive(false);
             bSnapShotStart = true;
             fSnapshotTimeout = 5.0f;
+            bSnapEnabled = false;
             lbSnapAddButton.text = Localization.Get("STR_MISC_ADD");
             goSnapDisabled.SetActive(true);
 
@@ -260,6 +261,7 @@ public sealed class scTwitterPopup : MonoBehaviour
 
                 // Needs a Texture2D already set on the preview; it is overwritten in place.
                 liTextureSource.LoadImageIntoTexture((Texture2D)txPreview.mainTexture);
+                liTextureSource.Dispose();
 
 
                 goContainer.SetActive(true);
@@ -273,6 +275,13 @@ public sealed class scTwitterPopup : MonoBehaviour
 
                 if (0.0f > fSnapshotTimeout)
                 {
+                    bSnapShotInProgress = false;
+
+                    if (null != scCharacterConnect)
+                    {
+                        scCharacterConnect.bWaitForTwitter = false;
+                    }
+
                     goContainer.SetActive(true);
                     iCurrentPanel = PanelOptions;
                     UpdateDisplay();

@@ -87,6 +87,9 @@ public class ServiceTests : IDisposable
         TestGame.Do("wait 3", "press Return", "wait 1.5", "click Social/Facebook", "click Login/Log In", "wait 0.5");
         Assert.Contains("\"Facebook could not be reached. Please try again later.\"", TestGame.Do("show"));
         Assert.Equal(0, Gold());
+        // A Google sign-in that fails leaves the button to try again.
+        TestGame.Do("click Gen Popup(Clone)/Yes", "click Services/Google", "click Gen Popup(Clone)/Yes", "wait 1");
+        Assert.Contains("\"Sign in to Google Play Games?\"", TestGame.Do("click Services/Google", "show"));
 
         Settings.Set("GAME_PLAYER", "me:Mia");
         TestGame.Boot();
@@ -101,7 +104,13 @@ public class ServiceTests : IDisposable
         Assert.Equal(scVars.iIncentiveFacebook + scVars.iIncentiveTwitter, Gold());
         Assert.Contains("Twitter: tweeted \"Digging for diamonds! #", _log.ToString());
         Assert.Contains("boulderdash.png", _log.ToString());
-        TestGame.Do("click Gen Popup(Clone)/Yes", "click Services/Leaderboards", "wait 0.1", "click Services/Achievements", "wait 0.1");
+        // The popup opens again with no image attached, and the next tweet goes without one.
+        TestGame.Do("click Gen Popup(Clone)/Yes", "click Social/Twitter", "wait 0.3", "click Options/Tweet", "click Message/Preset", "click Message/Send", "wait 0.2");
+        Assert.DoesNotContain("with image", _log.ToString().Split('\n').Last(l => l.StartsWith("Twitter: tweeted")));
+        // Signing out of Google and in again.
+        TestGame.Do("click Gen Popup(Clone)/Yes", "click Services/Google", "click Gen Popup(Clone)/Yes", "click Services/Google", "click Gen Popup(Clone)/Yes", "wait 1");
+        Assert.True(GameObject.Find("/Social").GetComponent<scGooglePlay>().bGoogleSessionIsLoggedIn);
+        TestGame.Do("click Services/Leaderboards", "wait 0.1", "click Services/Achievements", "wait 0.1");
         Assert.Contains("PlayGameServices: leaderboards screen", _log.ToString());
         Assert.Contains("PlayGameServices: achievements screen", _log.ToString());
 
@@ -218,6 +227,20 @@ public class ServiceTests : IDisposable
         // The level's intro shows the ranking of the player and friends.
         Assert.Matches("lbName \"Ann\"\\s+lbRank \"1\"", TestGame.Do("click Frame", "wait 2", "click Level Container(Clone)#1", "wait 3", "show"));
         Assert.Empty(Engine.Errors);
+
+        // Friends without cloud scores, four of them scoring on Facebook: ten make a board of eleven however often it
+        // is asked for, twenty a board of fifteen.
+        foreach (int friends in new[] { 10, 20 })
+        {
+            File.WriteAllText(Settings.Get("GAME_FRIENDS"), "[" + string.Join(",", Enumerable.Range(0, friends)
+                .Select(i => "{\"id\":\"g" + i + "\",\"name\":\"G" + i + "\",\"score\":" + (i < 4 ? 50 : 0) + "}")) + "]");
+            Reboot();
+            TestGame.Do("wait 2");
+            facebook = GameObject.Find("/Social").GetComponent<scFacebook>();
+            facebook.FBGetLeaderboard("JapaneseGarden", "JG_01");
+            facebook.FBGetLeaderboard("JapaneseGarden", "JG_01");
+            Assert.Equal(Math.Min(friends + 1, 15), facebook.iFacebookFriendCount);
+        }
     }
 
     [Fact]
