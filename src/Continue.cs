@@ -76,7 +76,7 @@ public sealed class Continue : ScreenBase
 		Controller Cont = GetController();
 		GameController GameCont = Cont.GetGameController();
 		TilePlayer Player = Cont.GetGameController().GetPlayer();
-		IntVector2 GridPos = Player.tileGridPosition;
+		IntVector2 GridPos = null != Player ? Player.tileGridPosition : IntVector2.zero;
 		
 		scGameAnalytics.GAnaProgressFail(GameCont.GetScore());
 		
@@ -116,11 +116,10 @@ public sealed class Continue : ScreenBase
 	{
 		CostOfContinue = scVars.continue_cost;
 		string[] continue_tutor_array = scVars.continue_tutor.Split(new char[]{'|'});
-		// Unlike the other parsers, this one needs at least 20 entries and clamps each cost to a
-		// minimum of 1.
+		// Parsed as in SetCauseOfDeath, but each cost is clamped to a minimum of 1.
 		for (int i = 19; i > -1; i--)
 		{
-			CostOfTutorContinue[i] = int.Parse(continue_tutor_array[i]);
+			CostOfTutorContinue[i] = i < continue_tutor_array.Length-1 ? int.Parse(continue_tutor_array[i]) : CostOfContinue;
 			
 			if(1 > CostOfTutorContinue[i])
 				CostOfTutorContinue[i] = 1;

@@ -175,6 +175,7 @@ public class PlayTests
     public void OutOfTimeTheContinueScreenSellsMoreTimeForGoldRestartsOrQuits()
     {
         Play(4, "Premium=30");
+        scVars.continue_tutor = "2|2|"; // a tuning row may hold fewer than 20 tutorial costs
         TestGame.Do("wait 21.5");
         Assert.Equal(UIController.State.InContinue, State);
         Assert.Contains("Cost \"25\"", TestGame.Do("show"));
