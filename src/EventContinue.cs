@@ -24,11 +24,12 @@ public sealed class EventContinue : ScreenBase
     private bool isOutOfEnergy;
 
     /// <summary>
-    /// Continue mode. Re-enables everything SetNeedMoreEnergy hides, so the screen is right
-    /// whichever mode it showed before. Null slots in the array are skipped.
+    /// Continue mode. Re-enables everything SetNeedMoreEnergy hides and clears isOutOfEnergy, so
+    /// the screen is right whichever mode it showed before. Null slots in the array are skipped.
     /// </summary>
     public void SetCauseOfDeath( bool died )
     {
+        isOutOfEnergy = false;
         for ( int iDeadlyThing = 0 ; iDeadlyThing < disableOnEnergy.Length; ++iDeadlyThing )
         {            
             if ( disableOnEnergy[iDeadlyThing] != null)
@@ -162,7 +163,7 @@ public sealed class EventContinue : ScreenBase
         {
             Controller controller = GetController();
             TilePlayer player = controller.GetGameController().GetPlayer();
-            IntVector2 levelCoords = player.tileGridPosition;
+            IntVector2 levelCoords = null != player ? player.tileGridPosition : IntVector2.zero;
             UIController.GetInstance().FadeToBlack( delegate()
             { 
                UIController.GetInstance().UnloadContinue();

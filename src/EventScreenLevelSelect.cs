@@ -174,13 +174,11 @@ public sealed class EventScreenLevelSelect : ScreenBase, IScreenLevelSelect
                 }
                 else
                 {
-                    // Energy was spent when the launch began, so one is given back before the
-                    // error popup. The refund happens only when this screen opens the popup.
+                    // Energy was spent when the launch began, so one is given back, also when an
+                    // error popup is already showing.
+                    GameObject.Find("/Inventory").GetComponent<Inventory>().AddItem( TileId.Energy, 1 );
                     if ( !scVars.bNetworkErrorPopupVisible )
                     {
-                        // refund lost energy
-                        GameObject.Find("/Inventory").GetComponent<Inventory>().AddItem( TileId.Energy, 1 );
-
                         scVars.bNetworkErrorPopupVisible = true;
                         UIController.GetInstance().LoadNetworkPopup( "STR_NETWORK_ERROR_TITLE", "STR_NETWORK_ERROR_MESSAGE", "STR_OK", null, ExitOnNetError );
                     }
@@ -262,11 +260,14 @@ public sealed class EventScreenLevelSelect : ScreenBase, IScreenLevelSelect
               if ( InventoryConnect.GetItemCount(TileId.Energy) > 0 )
               {
                 // With no regeneration timer running, the server time is fetched and stored under
-                // "energy_timer" first. The launch waits for that reply.
+                // "energy_timer" first. The launch waits for that reply; a reply that comes after
+                // another tap's launch has started launches nothing more.
                 if (!InventoryConnect.EnergyTimer.IsRunning) 
                 {
                   Rest.ServerTime((string strTime )=>
                   {
+                    if ( _fTimerDelayLevelLoad != 0 )
+                      return;
                     JsonData jsonHolder = JsonMapper.ToObject( strTime );
                     PlayerPrefs.SetString("energy_timer", (string)jsonHolder["results"] );
                     EventLevelLaunch( level );
@@ -304,14 +305,14 @@ public sealed class EventScreenLevelSelect : ScreenBase, IScreenLevelSelect
         if ( _fTimerDelayLevelLoad == 0 )
         {
             // If a Rockfords popup is open as a sibling (Unity's "(Clone)" name), back closes it
-            // instead of leaving the screen.
+            // through its own back action, which also pops its focus and resumes time.
             if ( null == transform.parent.FindChild("Event - Rockfords(Clone)") )
             {
               CleanupAndMoveBackward();
             }
             else
             {
-              Destroy( transform.parent.FindChild("Event - Rockfords(Clone)").gameObject );
+              transform.parent.FindChild("Event - Rockfords(Clone)").SendMessage( "ActionBack" );
             }
         }
     }
@@ -328,9 +329,8 @@ public sealed class EventScreenLevelSelect : ScreenBase, IScreenLevelSelect
         {
             PrizePanel.gameObject.SetActive(true);
             InputCtrl.PushWindowFocus( PrizePanel );
+            InputCtrl.backPressedEvent += ActionHidePrizes;
         }
-
-        InputCtrl.backPressedEvent += ActionHidePrizes;
     }
 
     private void ActionHidePrizes()
@@ -396,9 +396,8 @@ public sealed class EventScreenLevelSelect : ScreenBase, IScreenLevelSelect
             PlayAnimation( Preview3 );
             PlayAnimation( Preview4 );
             PlayAnimation( Preview5 );
+            InputCtrl.backPressedEvent += ActionHideTutorial;
         }
-
-        InputCtrl.backPressedEvent += ActionHideTutorial;
     }
 
     public void ActionHideTutorial()

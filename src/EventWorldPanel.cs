@@ -53,6 +53,7 @@ public sealed class EventWorldPanel : MonoBehaviour, IWorldPanel
     private bool _locked;
     private int _required = 0;
     private int _collected = 0;
+    private int _starsTotal = 0;
     private string _charmToUnlock = string.Empty;
 
 
@@ -94,12 +95,14 @@ public sealed class EventWorldPanel : MonoBehaviour, IWorldPanel
         // Store information
         _info = info;
         _locked = locked;
+        _starsTotal = starsTotal;
 
         //lock event if dont have enough stars
         if (_locked == false && EventManager.GetInstance().Event.starsRequired > Controller.GetInstance().StarsCollected)
         {
             // The star lock shows only on an unlocked world whose event needs more stars than
-            // collected. With 40 required and 25 collected it shows "40".
+            // collected, and locks the tile. With 40 required and 25 collected it shows "40".
+            _locked = true;
             goLockStar.SetActive(true);
             lbLockStarCount.text = EventManager.GetInstance().Event.starsRequired.ToString();
         }
@@ -183,7 +186,7 @@ public sealed class EventWorldPanel : MonoBehaviour, IWorldPanel
         StarsRequired.enabled = false;
         Stats.SetActive(true);
         TryBuy.SetActive(false);
-        Stars.text = "0/60";
+        Stars.text = "0/" + _starsTotal;
 
         NewIndicator.gameObject.SetActive(true);
     }

@@ -32,6 +32,7 @@ public sealed class WorldPanel : MonoBehaviour, IWorldPanel
 	
 	int _required;
 	int _collected;
+	int _starsTotal;
 	
 	void Awake()
 	{
@@ -61,6 +62,7 @@ public sealed class WorldPanel : MonoBehaviour, IWorldPanel
 		_info = info;
 		_locked = locked;
 		_purchased = purchased;
+		_starsTotal = starsTotal;
 		
 		// Load the preview
 		_texture = (Texture2D) Resources.Load("Caves/UD/" + _info.preview, typeof (Texture2D));
@@ -161,7 +163,7 @@ public sealed class WorldPanel : MonoBehaviour, IWorldPanel
 		Stats.SetActive(true);
 		TryBuy.SetActive(false);
 		// A freshly unlocked world has no stars won yet, so the counter restarts at zero.
-		Stars.text = "0/60";
+		Stars.text = "0/" + _starsTotal;
 		NewIndicator.gameObject.SetActive(true);
 	}
 }

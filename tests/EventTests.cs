@@ -52,8 +52,24 @@ public class EventTests : IDisposable
         Settings.Set("GAME_ONLINE", "0");
         Assert.Contains("Event Network Popup(Clone)", TestGame.Do("wait 1.5", "show"));
         Assert.Equal(5, inventory.GetItemCount(TileId.Energy));
+        Settings.Set("GAME_ONLINE", "1");
         TestGame.Do("click Event Network Popup(Clone)/OK", "wait 1.5");
         Assert.Equal(UIController.State.InWorldSelect, UIController.GetInstance().currentState);
+
+        // Offline again while a failed request's popup shows: the launch's energy still comes back.
+        TestGame.Do("click Event - World Container(Clone)/Frame", "wait 0.5", "click Event - Level Container(Clone)");
+        Assert.Equal(4, inventory.GetItemCount(TileId.Energy));
+        Settings.Set("GAME_ONLINE", "0");
+        UIController.GetInstance().OnNetworkError("network", null);
+        TestGame.Do("wait 1.5");
+        Assert.Equal(5, inventory.GetItemCount(TileId.Energy));
+
+        // An event that needs more stars than the player has is locked: its tile opens the info popup.
+        Serve(start: -1, end: 24, clean: 25, stars: 1);
+        Settings.Set("GAME_ONLINE", "1");
+        TestGame.Do("click Gen Popup(Clone)/Yes", "wait 1.5", "click Event - World Container(Clone)/Frame", "wait 0.5");
+        Assert.Equal(UIController.State.InWorldSelect, UIController.GetInstance().currentState);
+        Assert.NotNull(GameObject.Find("Event - WorldInfo(Clone)"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -167,7 +183,7 @@ public class EventTests : IDisposable
         return time;
     }
 
-    void Serve(double start, double end, double clean, double display = -1, string id = "dig")
+    void Serve(double start, double end, double clean, double display = -1, string id = "dig", int stars = 0)
     {
         Func<double, string> at = hours => DateTime.UtcNow.AddHours(hours).ToString("o");
         Func<string, Dictionary<string, object>> level = mastery => new Dictionary<string, object> {
@@ -175,7 +191,7 @@ public class EventTests : IDisposable
             { "grindTable", new[] { new Dictionary<string, object> { { "id", "ev_chest" }, { "weight", 1 } } } } };
         var item = new Dictionary<string, object> {
             { "id", id }, { "enabled", true }, { "name", "Dig" }, { "displayTime", at(display) }, { "startTime", at(start) },
-            { "endTime", at(end) }, { "cleanTime", at(clean) }, { "starsRequired", 0 }, { "restartEnergyRequired", 1 },
+            { "endTime", at(end) }, { "cleanTime", at(clean) }, { "starsRequired", stars }, { "restartEnergyRequired", 1 },
             { "refillGoldRequired", 10 }, { "continueGoldRequired", 5 }, { "maxEnergy", 5 }, { "energyRefreshTime", 300000 },
             { "energyRefreshCount", 1 }, { "items", new Dictionary<string, object> { { "Charm_TreasureMap", 3 } } },
             { "levelTable", new Dictionary<string, object> { { "@default", level("ev_mastery") }, { "EV_02", level("ev_master2") } } } };
