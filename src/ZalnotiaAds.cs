@@ -136,7 +136,7 @@ public sealed class ZalnotiaAds : ScreenBase
 					
 					if(0 < slides.Length)
 					{
-						for(i=0; i<slides.Length; i++)
+						for(i=0; i<slides.Length && i<goBanner.Length; i++)
 						{
 							// Banner message
 							goBanner[i].SetActive(true);

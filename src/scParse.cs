@@ -279,7 +279,7 @@ public sealed class scParse : MonoBehaviour
 		if (scNetConnetced.GetState())
 		{
 			// Only the Priority column and the current-language column are fetched.
-			ParseQuery<ParseObject> oQuery = ParseObject.GetQuery("notify").WhereLessThanOrEqualTo("Priority", 5);
+			ParseQuery<ParseObject> oQuery = ParseObject.GetQuery("notify").WhereLessThanOrEqualTo("Priority", 1001);
 			oQuery.Select("Priority");
 			oQuery.Select("Lang" + (Localization.language));
 			
@@ -543,8 +543,8 @@ public sealed class scParse : MonoBehaviour
                 _MyParseRecord = t1.Result;
                 IList<Int32> lvlData = _MyParseRecord.Get<IList<Int32>>("lvl");
                 // Merges the two score sets by keeping the higher of local and cloud for each
-                // level. Assumes the cloud list is at least as long as _MyScores.
-                for (int i = 0; i < _MyScores.Length; i++)
+                // level. A cloud list saved before an update added levels is shorter than _MyScores.
+                for (int i = 0; i < _MyScores.Length && i < lvlData.Count; i++)
                 {
                     if (_MyScores[i] < lvlData[i])
                         _MyScores[i] = lvlData[i];

@@ -60,10 +60,10 @@ public class ServiceTests : IDisposable
         Settings.Set("GAME_ONLINE", "1");
         Table("tune", Tune("A", 40) + "," + Tune("B", 40));
         Table("shop", "{'version':'andfreeA','data':'id,price\\nGold_10,0.99'},{'version':'andfreeB','data':'id,price\\nGold_10,0.99'}");
-        Table("notify", "{'Priority':0,'LangEnglish':'Your diamonds miss you!'}");
-        Table("promo", "{'objectId':'p1','deploy':'andfreeA','image':{'__type':'File','name':'promo.png'},'LangEnglish':'Spring sale|Twice the gold',"
+        Table("notify", "{'Priority':0,'LangEnglish':'Your diamonds miss you!'},{'Priority':1001,'LangEnglish':'Dig time'},{'Priority':1000,'LangEnglish':'Back to the mine'}");
+        Table("promo", "{'objectId':'p1','deploy':'andfreeA','image':{'__type':'File','name':'promo.png'},'LangEnglish':'Spring sale|Twice the gold|New caves|Free spins|More diggers|And more',"
             + "'Sprite':'','SpritePosX':0,'SpritePosY':0},{'objectId':'p1','deploy':'andfreeB','image':{'__type':'File','name':'promo.png'},"
-            + "'LangEnglish':'Spring sale|Twice the gold','Sprite':'','SpritePosX':0,'SpritePosY':0}");
+            + "'LangEnglish':'Spring sale|Twice the gold|New caves|Free spins|More diggers|And more','Sprite':'','SpritePosX':0,'SpritePosY':0}");
         File.WriteAllText(Path.Combine(_parse, "promo.png"), "an image of more than ten bytes");
         TestGame.Boot();
         TestGame.Do("wait 1");
@@ -71,6 +71,7 @@ public class ServiceTests : IDisposable
         Assert.Equal(40, Gold());
         Assert.Equal("id,price\nGold_10,0.99", Parse().sShopData);
         Assert.Equal("Your diamonds miss you!", scVars.sNotify[0]);
+        Assert.Equal(("Dig time", "Back to the mine"), (scVars.sNotifyTitle, scVars.sNotifySubtitle));
         Assert.Equal("p1", PlayerPrefs.GetString("promo"));
         Reboot();
         string title = TestGame.Do("wait 1", "show");
@@ -181,9 +182,9 @@ public class ServiceTests : IDisposable
         Settings.Set("GAME_PLAYER", "me:Mia");
         Settings.Set("GAME_FRIENDS", Path.Combine(_parse, "friends.txt"));
         File.WriteAllText(Path.Combine(_parse, "friends.txt"), "[{\"id\":\"f1\",\"name\":\"Ann Lee\",\"score\":0},{\"id\":\"f2\",\"name\":\"Bob\",\"score\":0}]");
-        // A cloud row holds a score for each level of levelprefs.
+        // A cloud row holds a score for each level of levelprefs; the player's own row is from before an update added levels.
         string rest = string.Concat(Enumerable.Repeat(",0", 19));
-        Table("score", "{'uid':'me','lvl':[50,400" + rest + "]},{'uid':'f1','lvl':[300,10" + rest + "]},{'uid':'f2','lvl':[100,0" + rest + "]},{'uid':'x9','lvl':[999,0" + rest + "]}");
+        Table("score", "{'uid':'me','lvl':[50,400]},{'uid':'f1','lvl':[300,10" + rest + "]},{'uid':'f2','lvl':[100,0" + rest + "]},{'uid':'x9','lvl':[999,0" + rest + "]}");
         TestGame.Boot();
         TestGame.Do("wait 3", "press Return", "wait 1.5");
         PlayerPrefs.SetInt("JapaneseGarden.JG_01.Score", 200);
