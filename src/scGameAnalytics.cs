@@ -106,22 +106,23 @@ public static class scGameAnalytics
 				{
 					// Parses with the current culture's currency rules. "2.50" gives 250.
 					double fPrice = double.Parse(sPrice,NumberStyles.Currency);
-					iCentsValue = (int)(100d * fPrice);
+					iCentsValue = (int)Math.Round(100d * fPrice);
 				}
 				catch
 				{
 					// On failure, leading characters are stripped one at a time until the rest
 					// parses as a decimal or one character is left. If that last character still
-					// fails, the parse below throws to the caller.
+					// fails, the parse below throws to the caller. A price in another currency than
+					// the device's is read with a decimal point, as "US$1.99".
 					decimal tryD = 0;
-					while (!Decimal.TryParse(sPrice,out tryD) && 1 < sPrice.Length)
+					while (!Decimal.TryParse(sPrice,NumberStyles.Number,CultureInfo.InvariantCulture,out tryD) && 1 < sPrice.Length)
 					{
 						sPrice = sPrice.Substring(1);
 					}
 					if (0 < sPrice.Length)
 					{
-						double fPrice = double.Parse(sPrice,NumberStyles.Currency);
-						iCentsValue = (int)(100d * fPrice);
+						double fPrice = double.Parse(sPrice,NumberStyles.Currency,CultureInfo.InvariantCulture);
+						iCentsValue = (int)Math.Round(100d * fPrice);
 					}
 				}
 			}

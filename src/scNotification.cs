@@ -32,10 +32,11 @@ public sealed class scNotification : MonoBehaviour
 				if(string.Empty != oNotification.sAltMessage){
 					lbMessage.text= oNotification.sAltMessage;
 				}
-				// Both buttons are placed on every show, because a previous notification may have
-				// centred the Yes button.
+				// Both buttons are placed and shown on every show, because a previous notification
+				// may have centred the Yes button and hidden the No button.
 				goButtonYes.transform.localPosition= new Vector3(-140f,-176f,0f);
 				goButtonNo.transform.localPosition = new Vector3(140f,-176f,0f);
+				goButtonNo.SetActive(true);
 				// With no "No" label, the No button is hidden and Yes is centred at x 0.
 				if(string.Empty == oNotification.sButtonNo){
 					goButtonNo.SetActive(false);
