@@ -147,8 +147,8 @@ public sealed class scFyber : MonoBehaviour
 			}
 			_callbackBrandEngageRequestResponseReceivedHandler = OnComplete;
 			_callbackBrandEngageRequestErrorReceivedHandler = OnError;
-			_Fyber.OnBrandEngageRequestResponseReceived += OnComplete.Invoke;
-			_Fyber.OnBrandEngageRequestErrorReceived += OnError.Invoke;
+			_Fyber.OnBrandEngageRequestResponseReceived += _callbackBrandEngageRequestResponseReceivedHandler;
+			_Fyber.OnBrandEngageRequestErrorReceived += _callbackBrandEngageRequestErrorReceivedHandler;
 			_Fyber.RequestBrandEngageOffers("gold_bar", false);
 			bIsSuccessfull = true;
 		}

@@ -291,16 +291,19 @@ public sealed class scTapjoy : MonoBehaviour, ITapjoyEvent
 	// Send Content
 	public void SendEventSucceeded(TapjoyEvent tapjoyEvent, bool contentIsAvailable)
 	{
-		// Used for both events, so the flag shows whichever event answered last.
-		_InterstitialAvail		= contentIsAvailable;
+		// Both events answer here; only the interstitial's answer sets the flag.
+		if (tapjoyEvent == _InterstitialEvent)
+		{
+			_InterstitialAvail		= contentIsAvailable;
+		}
 	}
 	
 	
 	// Get Content
 	public void ContentIsReady(TapjoyEvent tapjoyEvent, int status) 
 	{
-		// Only status 2 counts as ready; other values leave the flag unchanged.
-		if (status == 2)
+		// Only status 2 of the interstitial counts as ready; other values leave the flag unchanged.
+		if (status == 2 && tapjoyEvent == _InterstitialEvent)
 		{
 			_InterstitialReady	= true;
 		}
@@ -321,12 +324,17 @@ public sealed class scTapjoy : MonoBehaviour, ITapjoyEvent
 		// Rerequest expired interstitials
 		if(tapjoyEvent.GetName() == _DirectPlayEvent.GetName())
 		{
+			// The video is over, so a later pause pauses the plugin again.
+			_DirectPlayInProgress		= false;
 			_DirectPlayEvent			= new TapjoyEvent("video_unit", this);
 			_DirectPlayEvent.EnablePreload(true);
 			_DirectPlayEvent.Send();
 		}
 		else if(tapjoyEvent.GetName() == _InterstitialEvent.GetName())
 		{
+			// The new request is neither available nor ready until its own answers come.
+			_InterstitialAvail			= false;
+			_InterstitialReady			= false;
 			_InterstitialEvent			= new TapjoyEvent("button_clicked", this); 
 			_InterstitialEvent.EnablePreload(true);
 			_InterstitialEvent.Send();
