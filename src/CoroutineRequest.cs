@@ -61,6 +61,7 @@ public sealed class CoroutineRequest : MonoBehaviour
             {
                 Callback (www.text);
             }
+            www.Dispose ();
         }
         else
         {
@@ -73,6 +74,7 @@ public sealed class CoroutineRequest : MonoBehaviour
             else
             {
                 mAttempts = 0;
+                www.Dispose ();
                 if (Callback != null)
                 {
                     Callback (ERROR);

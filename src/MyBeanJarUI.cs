@@ -475,8 +475,8 @@ public class MyBeanJarUI : MonoBehaviour
 					j.Left = _CategoryObjects[i-1].GetComponent<JoystickNav>();
 				}
 				
-				// Right is set only for indices below Count - 2.
-				if( (_CategoryObjects.Count - 2) > i)
+				// Right is set for every button but the last.
+				if( (_CategoryObjects.Count - 1) > i)
 				{
 					j.Right = _CategoryObjects[i+1].GetComponent<JoystickNav>();
 				}

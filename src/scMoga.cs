@@ -140,7 +140,7 @@ public sealed class scMoga {
 	{
 		// Every button is read even after one is true, so each latch updates this frame;
 		// short-circuiting would skip the rest and miss their releases.
-		return(	ThumbL() || ThumbR() || Start() || Select() || BtnA() || BtnB() || BtnX() || BtnY() );
+		return(	ThumbL() | ThumbR() | Start() | Select() | BtnA() | BtnB() | BtnX() | BtnY() );
 	}
 
 

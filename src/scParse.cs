@@ -90,7 +90,7 @@ public sealed class scParse : MonoBehaviour
     public void ParseInit(string sFacebookID, stFacebookFriend[] oFriends)
     {
 		if (false == bParseInitStarted)
-			Start();
+			StartCoroutine(Start());
 		
         if (scNetConnetced.GetState() && !bParseInitialized)
         {
@@ -467,6 +467,10 @@ public sealed class scParse : MonoBehaviour
     	WWW imageRequest = new WWW(sImageToDownload);
 								
     	yield return imageRequest;
+		
+		// A failed download keeps the old promo, and it is fetched again on the next start.
+		if (false == string.IsNullOrEmpty(imageRequest.error))
+			yield break;
 		
 	    // setup the file link
     	string sFile = Application.persistentDataPath + Path.DirectorySeparatorChar + "bdpromo";
