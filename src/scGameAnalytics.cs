@@ -112,16 +112,18 @@ public static class scGameAnalytics
 				{
 					// On failure, leading characters are stripped one at a time until the rest
 					// parses as a decimal or one character is left. If that last character still
-					// fails, the parse below throws to the caller. A price in another currency than
-					// the device's is read with a decimal point, as "US$1.99".
+					// fails, the parse below throws to the caller. What the device's own decimal
+					// mark can't read is read with a decimal point, as "US$1.99" on a comma device.
 					decimal tryD = 0;
-					while (!Decimal.TryParse(sPrice,NumberStyles.Number,CultureInfo.InvariantCulture,out tryD) && 1 < sPrice.Length)
+					while (!Decimal.TryParse(sPrice,out tryD) && 1 < sPrice.Length)
 					{
 						sPrice = sPrice.Substring(1);
 					}
 					if (0 < sPrice.Length)
 					{
-						double fPrice = double.Parse(sPrice,NumberStyles.Currency,CultureInfo.InvariantCulture);
+						double fPrice;
+						if (!double.TryParse(sPrice,NumberStyles.Number & ~NumberStyles.AllowThousands,CultureInfo.CurrentCulture,out fPrice))
+							fPrice = double.Parse(sPrice,NumberStyles.Currency,CultureInfo.InvariantCulture);
 						iCentsValue = (int)Math.Round(100d * fPrice);
 					}
 				}
