@@ -108,19 +108,19 @@ public sealed class ScreenCharacter : ScreenBase
            if(bSelected) index = i;
         }
 
-        // Links each panel to its neighbours for joystick navigation; this runs over every slot,
-        // so it expects no null panels.
+        // Links each panel to its neighbours for joystick navigation; the null slots of dev-only
+        // characters are skipped, so a panel links to the nearest panel on each side.
+        JoystickNav prevNav = null;
         for(int i = 0; i < _panels.Length; i++)
         {
+            if(null == _panels[i]) continue;
             JoystickNav panelNav = _panels[i].GetComponent<JoystickNav>();
-            if(0 < i)
+            if(null != prevNav)
             {
-                panelNav.Left = _panels[i-1].GetComponent<JoystickNav>();
+                panelNav.Left = prevNav;
+                prevNav.Right = panelNav;
             }
-            if(_panels.Length-1 > i)
-            {
-                panelNav.Right = _panels[i+1].GetComponent<JoystickNav>();
-            }
+            prevNav = panelNav;
         }
 
         // Lay out the grid before resetting the scroll view, so the reset measures the final
@@ -475,7 +475,8 @@ public sealed class ScreenCharacter : ScreenBase
     }
     
     /// <summary>
-    /// Moves one step left or right, clamped to the ends, then sets the scrollbar to match.
+    /// Moves to the next panel left or right, stepping over the null slots of dev-only characters
+    /// and staying put at the ends, then sets the scrollbar to match.
     /// </summary>
     private void UpdateJoystickScroll(int iDir)
     {
@@ -484,9 +485,10 @@ public sealed class ScreenCharacter : ScreenBase
        if(0 < iDir)
        {
             ++i;
+            while(_panels.Length-1 >= i && null == _panels[i]) ++i;
             if(_panels.Length-1 < i)
             {
-                i = _panels.Length - 1;
+                i = _curIndex;
             }
 		    // Cleared so ShowCharacter redraws even when clamping leaves i unchanged.
 		    _curIndex = -1;            
@@ -494,9 +496,10 @@ public sealed class ScreenCharacter : ScreenBase
        else if (0 > iDir)
        {
             --i;
+            while(0 <= i && null == _panels[i]) --i;
             if(0 > i)
             {
-                i = 0;
+                i = _curIndex;
             }
 		    _curIndex = -1;            
        }
