@@ -233,7 +233,7 @@ public sealed class ScreenGacha : ScreenBase
 				}
 				else
 				{
-					ExitOnNetError(true);
+					MoveBackward();
 				}
 			}
 			else
@@ -540,7 +540,11 @@ public sealed class ScreenGacha : ScreenBase
 	
 	private void ActionBack()
 	{
-		Finished();
+		// As with a tap, back does not leave while the box arrives or opens.
+		if(bAllowExit && mState != State.OpeningBox)
+		{
+			Finished();
+		}
 	}
 
 	void CleanupTexture()
