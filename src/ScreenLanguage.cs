@@ -58,7 +58,7 @@ public sealed class ScreenLanguage : ScreenBase
     "한국의", 
     "Polski", 
     "ESPAÑOL",
-    "Английский",
+    "РУССКИЙ",
     };
 
   private GameObject _prefab;
