@@ -28,6 +28,7 @@ public sealed class TutorialDynamite : TutorialOverlay
         HideHand(HandDown.gameObject);
 
         _waitingForPowerup = false;
+        PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
     }
 	
     public override void Trigger()
@@ -45,18 +46,15 @@ public sealed class TutorialDynamite : TutorialOverlay
 
                 Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
 
-                // This makes sure there is dynamite to use. A power-up that was just made
-                // available gets no extra stock, and an available one is topped up to at least 1.
+                // This makes sure there is dynamite to use: the power-up is made available if it
+                // is not yet, and the stock is topped up to at least 1.
                 if (GameController.GetInstance().GetPowerUpManager().IsAvailable(TileId.Dynamite) == false)
                 {
                     GameController.GetInstance().GetPowerUpManager().MakeAvailable(TileId.Dynamite);
                 }
-                else
+                if (inventory.GetItemCount(TileId.Dynamite) < 1)
                 {
-                    if (inventory.GetItemCount(TileId.Dynamite) < 1)
-                    {
-                        inventory.AddItem(TileId.Dynamite, 1);
-                    }
+                    inventory.AddItem(TileId.Dynamite, 1);
                 }
 
                 GameController.GetInstance().RefreshPowerUps();
@@ -64,8 +62,8 @@ public sealed class TutorialDynamite : TutorialOverlay
 
                 ShowHand(HandDown.gameObject);
 
-                // The handler stays subscribed after it fires. The _waitingForPowerup flag keeps
-                // later events from doing anything.
+                // The handler stays subscribed after it fires, until a reset or destroy. The
+                // _waitingForPowerup flag keeps later events from doing anything.
                 PowerUpManager.PowerupTriggerEvent += PowerupTriggered;
                 // Only the dynamite input gets through, so the player cannot leave the paused step
                 // another way.
@@ -100,6 +98,11 @@ public sealed class TutorialDynamite : TutorialOverlay
     void OnDismissTutorial()
     {
         this.Trigger();
+    }
+
+    void OnDestroy()
+    {
+        PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
     }
 	
     public override void SetupForVirtualDPadControls(bool dpadOnLeft)

@@ -36,6 +36,7 @@ public sealed class TutorialFreeze : TutorialOverlay
         HandDown.gameObject.SetActive(false);
 
         _waitingForPowerup = false;
+        PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
     }
 
     public override void Trigger()
@@ -50,18 +51,15 @@ public sealed class TutorialFreeze : TutorialOverlay
             {
                 Controller.GetInstance().PauseTime();
 				
-                // Same stock rule as dynamite: a freeze that was just made available gets no
-                // stock, and an available one is topped up to at least 1.
+                // Same stock rule as dynamite: the freeze is made available if it is not yet, and
+                // the stock is topped up to at least 1.
                 if (GameController.GetInstance().GetPowerUpManager().IsAvailable(TileId.StopTime) == false)
                 {
                     GameController.GetInstance().GetPowerUpManager().MakeAvailable(TileId.StopTime);
                 }
-                else
+                if (InventoryConnect.GetItemCount(TileId.StopTime) < 1)
                 {
-                    if (InventoryConnect.GetItemCount(TileId.StopTime) < 1)
-                    {
-                        InventoryConnect.AddItem(TileId.StopTime, 1);
-                    }
+                    InventoryConnect.AddItem(TileId.StopTime, 1);
                 }
 
                 GameController.GetInstance().RefreshPowerUps();
@@ -85,19 +83,16 @@ public sealed class TutorialFreeze : TutorialOverlay
                 {
                     GameController.GetInstance().GetPowerUpManager().MakeAvailable(TileId.StopTime);
                 }
-                else
+                if (InventoryConnect.GetItemCount(TileId.StopTime) < 1)
                 {
-                    if (InventoryConnect.GetItemCount(TileId.StopTime) < 1)
-                    {
-                        InventoryConnect.AddItem(TileId.StopTime, 1);
-                    }
+                    InventoryConnect.AddItem(TileId.StopTime, 1);
                 }
 
                 GameController.GetInstance().RefreshPowerUps();
                 GameController.GetInstance().EnablePowerUpsInHUD(false, true, false, false);
 
-                // Each waiting step subscribes again, so by step 3 the handler is attached twice.
-                // The second call finds _waitingForPowerup already false.
+                // Each waiting step subscribes again; PowerupTriggered unsubscribes once the wait
+                // is over, so the handler is attached once.
                 PowerUpManager.PowerupTriggerEvent += PowerupTriggered;
                 this.HandDown.gameObject.SetActive(true);
                 GameController.GetInstance().GetPlayer().IgnoreInputsExcept(TilePlayer.InputMask.FREEZE);
@@ -119,12 +114,18 @@ public sealed class TutorialFreeze : TutorialOverlay
 
             Controller.GetInstance().ResumeTime();
             _waitingForPowerup = false;
+            PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
         }
     }
 
     void OnDismissTutorial()
     {
         this.Trigger();
+    }
+
+    void OnDestroy()
+    {
+        PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
     }
 	
 	public override void SetupForVirtualDPadControls(bool dpadOnLeft)

@@ -26,6 +26,7 @@ public sealed class TutorialScore2x : TutorialOverlay
 		
 		HandDown.gameObject.SetActive(false);
 		_waitingForPowerup = false;
+		PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
 	}
 	
 	public override void Trigger()
@@ -41,13 +42,13 @@ public sealed class TutorialScore2x : TutorialOverlay
 			{
 				Controller.GetInstance().PauseTime();
 				Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
-				// Ensures one is usable: the power-up is made available, or, if it already is, the
+				// Ensures one is usable: the power-up is made available if it is not yet, and the
 				// inventory is topped up to at least one.
 				if( (GameController.GetInstance().GetPowerUpManager().IsAvailable(TileId.Score2x)) == false )
 				{
 					GameController.GetInstance().GetPowerUpManager().MakeAvailable(TileId.Score2x);
 				}
-				else if( inventory.GetItemCount(TileId.Score2x) < 1 )
+				if( inventory.GetItemCount(TileId.Score2x) < 1 )
 				{
 					inventory.AddItem(TileId.Score2x, 1);
 				}
@@ -87,6 +88,11 @@ public sealed class TutorialScore2x : TutorialOverlay
 	private void OnDismissTutorial()
 	{
 		Trigger();
+	}
+
+	private void OnDestroy()
+	{
+		PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
 	}
 
 	public override void SetupForVirtualDPadControls(bool dpadOnLeft)

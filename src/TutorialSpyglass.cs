@@ -20,6 +20,7 @@ public sealed class TutorialSpyglass : TutorialOverlay
 		base.ResetStep();
 		HandDown.gameObject.SetActive(false);
 		_waitingForPowerup = false;
+		PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
 	}
 	
 	public override void Trigger()
@@ -36,13 +37,13 @@ public sealed class TutorialSpyglass : TutorialOverlay
 				
 				//Make sure player has the needed powerup.
 				Inventory playerInventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
-				// If the power-up is not yet available it is only made available; an item is added
-				// only when it was already available but the inventory holds none.
+				// The power-up is made available if it is not yet, and an item is added when the
+				// inventory holds none.
 				if(!GameController.GetInstance().GetPowerUpManager().IsAvailable(TileId.FreeFloat))
 				{
 					GameController.GetInstance().GetPowerUpManager().MakeAvailable(TileId.FreeFloat);
 				}
-				else if(playerInventory.GetItemCount(TileId.FreeFloat) < 1)
+				if(playerInventory.GetItemCount(TileId.FreeFloat) < 1)
 				{
 					playerInventory.AddItem(TileId.FreeFloat, 1);
 				}
@@ -93,6 +94,11 @@ public sealed class TutorialSpyglass : TutorialOverlay
 	private void OnDismissTutorial()
 	{
 		this.Trigger();
+	}
+
+	private void OnDestroy()
+	{
+		PowerUpManager.PowerupTriggerEvent -= PowerupTriggered;
 	}
 
 	public override void SetupForVirtualDPadControls(bool dpadOnLeft)

@@ -269,6 +269,11 @@ public class PlayTests
             "click World Container(Clone)/Frame#4", "wait 0.5", "click Level Container(Clone)#1", "wait 3", "press Tab", "wait 0.5");
         Assert.Equal("Right", GameObject.Find("Tutorial Slide(Clone)/Dpad").GetComponentsInChildren<UISprite>().Single(s => s.enabled).name);
         Assert.Empty(Engine.Errors);
+        // The spyglass lesson with none in stock gives one to use.
+        Play(5, "FreeFloat=0");
+        Go("Right");
+        TestGame.Do("press Return", "wait 0.1", "press Return", "wait 0.1", "press Return", "wait 0.1", "press 4", "wait 0.5");
+        Assert.Equal(UIController.State.InFreefloat, State);
     }
 
     [Fact]
