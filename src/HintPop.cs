@@ -139,5 +139,8 @@ public sealed class HintPop : MonoBehaviour
     private void OnDestroy()
     {
         InputCtrl.backPressedEvent -= new InputCtrl.BackPressedDelegate(this.ActionBack);
+        // A purchase still pending when the popup goes no longer reports to it.
+        StoreKitListener.purchaseFailsEvent -= new StoreKitListener.PurchaseFailsDelegate(this.PurchaseFailsDelegate);
+        StoreKitListener.purchaseSucceedsEvent -= new StoreKitListener.PurchaseSucceedsDelegate(this.PurchaseSucceedsDelegate);
     }
 }

@@ -166,12 +166,12 @@ public sealed class ScreenStore : ScreenBase
 
 			if(1 == repoIdx)
 			{
-				hsb.value = (float)this.iPositionChest / (float)(this.iMaxPanel-1);
+				hsb.value = (float)this.iPositionChest / (float)Mathf.Max(1, this.iMaxPanel-1);
 				this.iCurrentPanel = this.iPositionChest;
 			}
 			else if(2 == repoIdx)
 			{
-				hsb.value = (float)this.iPositionPowerup / (float)(this.iMaxPanel-1);
+				hsb.value = (float)this.iPositionPowerup / (float)Mathf.Max(1, this.iMaxPanel-1);
 				this.iCurrentPanel = this.iPositionPowerup;
 			}
 		}
@@ -290,8 +290,7 @@ public sealed class ScreenStore : ScreenBase
 	}
 	
 	/// <summary>
-	/// Keeps iCurrentPanel within [0, iMaxPanel-1] and points the nav links at that panel. With a
-	/// single panel the step divides by zero, so the target becomes NaN.
+	/// Keeps iCurrentPanel within [0, iMaxPanel-1] and points the nav links at that panel.
 	/// </summary>
 	private void ScrollCards(int iDir)
 	{
@@ -316,8 +315,8 @@ public sealed class ScreenStore : ScreenBase
 
 		this.bNavAutoScrollEnabled = true;
 		// Each panel takes an equal share of the bar. Example with 5 panels: step 0.25, panel 3
-		// gives target 0.75.
-		this.fNavAutoScrollStep = 1.0f / (this.iMaxPanel - 1);
+		// gives target 0.75; a single panel gives step 1 and target 0.
+		this.fNavAutoScrollStep = 1.0f / Mathf.Max(1, this.iMaxPanel - 1);
 		this.fNavAutoScrollTarget = this.fNavAutoScrollStep * this.iCurrentPanel;
 	}
 	
@@ -350,6 +349,8 @@ public sealed class ScreenStore : ScreenBase
     private void OnDestroy()
     {
         InputCtrl.backPressedEvent -= ActionBack;
+        StoreKitListener.priceListSucceedsEvent -= PricesReceivedEvent;
+        StoreKitListener.priceListFailsEvent -= PricesRequestFailed;
     }
 
 	public void ActionVideoGold()

@@ -505,6 +505,7 @@ public sealed class Spinner : ScreenBase
 			lbNextSpinTime.text	= string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
 			if(ts.TotalSeconds < 0)
 			{
+				InputCtrl.backPressedEvent	-=	ActionBack;
 				MoveBackward();
 			}
 		}

@@ -32,6 +32,9 @@ public sealed class StorePanel : MonoBehaviour
 	/// </summary>
 	void OnDestroy()
 	{
+		// A purchase still pending when the store closes no longer reports to this panel.
+		StoreKitListener.purchaseFailsEvent	-= PurchaseFailsDelegate;
+		StoreKitListener.purchaseSucceedsEvent		-= PurchaseSucceedsDelegate;
 		if(_texture != null)
 		{
 			Preview.mainTexture = null;
