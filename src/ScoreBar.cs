@@ -40,7 +40,7 @@ public sealed class ScoreBar : MonoBehaviour
 		// 200 and 400 gives 75, 150 and 300.
 		if(_star3Threshold > 0)
 		{
-			Vector3 tmpPos = star3.transform.position;
+			Vector3 tmpPos = star3.transform.localPosition;
 			tmpPos.x = barWidth;
 			star3.transform.localPosition = tmpPos;
 			

@@ -57,7 +57,7 @@ public sealed class ScreenIntroOverlay : MonoBehaviour
 		string longtitle = oLevelPrefs.Get(iPrefIdx, "longname");
 		if ( longtitle.Length < 2 )
 		{
-			longtitle = oLevelPrefs.Get(iPrefIdx, "title");
+			longtitle = title;
 		}
 
 		lbTitle.text 		= title;
@@ -86,7 +86,7 @@ public sealed class ScreenIntroOverlay : MonoBehaviour
 		// Both counts are shown as plain integers; only the gem count gets group separators, so
 		// 1200 reads "1,200".
 		lbTime.text = clLevel.timeToComplete.ToString();
-		lbGems.text = clLevel.diamondsToComplete.ToString("0,0");
+		lbGems.text = clLevel.diamondsToComplete.ToString("#,0");
 
 		goStar3.SetActive(false);
 		goStar2.SetActive(false);

@@ -36,6 +36,8 @@ public sealed class ScreenStats : ScreenBase
                 // Add an empty object to pad off the bottom right
                 GameObject go = new GameObject();
                 NGUITools.AddChild(Grid.gameObject, go);
+                // AddChild placed a copy under the grid; the original is not kept at the scene root.
+                Destroy(go);
             }
 
             bool add = false;
