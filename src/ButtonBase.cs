@@ -118,7 +118,7 @@ public class ButtonBase : MonoBehaviour
 	{
 		if(_isPressed)
 		{
-			_targetScale = 1.05f;
+			_targetScale = _scaleAtPeek;
 			
 			if(_frame != null)
 			{
@@ -127,7 +127,7 @@ public class ButtonBase : MonoBehaviour
 		}
 		else
 		{
-			_targetScale = 1.0f;
+			_targetScale = _scaleAtRest;
 			
 			if(_frame != null)
 			{
