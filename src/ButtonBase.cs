@@ -48,39 +48,39 @@ public class ButtonBase : MonoBehaviour
 	}
 	protected virtual void Update()
 	{
-		float _tScale = this.transform.localScale.x;
+		float fScale = this.transform.localScale.x;
 		// Scale moves 0.1 per second of real time, so the pulse keeps running while the game is
 		// paused by timeScale.
-		float _LerpSpeed = 0.1f * RealTime.deltaTime;
-		bool bchange = false;
+		float fLerpSpeed = 0.1f * RealTime.deltaTime;
+		bool bReachedTarget = false;
 		
 		if(!_isPressed)
 			_targetScale = _scaleAtRest;
 		
-		if(_tScale < _targetScale)
+		if(fScale < _targetScale)
 		{
-			_tScale += _LerpSpeed;
+			fScale += fLerpSpeed;
 			
-			if(_tScale >= _targetScale)
+			if(fScale >= _targetScale)
 			{
-				_tScale = _targetScale;
-				bchange = true;
+				fScale = _targetScale;
+				bReachedTarget = true;
 			}
 		}
-		else if(_tScale > _targetScale)
+		else if(fScale > _targetScale)
 		{
-			_tScale -= _LerpSpeed;
+			fScale -= fLerpSpeed;
 			
-			if(_tScale <= _targetScale)
+			if(fScale <= _targetScale)
 			{
-				_tScale = _targetScale;
-				bchange = true;
+				fScale = _targetScale;
+				bReachedTarget = true;
 			}
 		}
 		
 		// On reaching the target while held, the target flips between rest and peak, which makes
 		// the pulse loop: 1.0 to 1.05 and back, about half a second each way.
-		if(bchange && _isPressed)
+		if(bReachedTarget && _isPressed)
 		{
 			if(_targetScale == _scaleAtPeek)
 			{
@@ -92,7 +92,7 @@ public class ButtonBase : MonoBehaviour
 			}
 		}
 		
-		this.transform.localScale = Vector3.one * _tScale;
+		this.transform.localScale = Vector3.one * fScale;
 	}
 	
 	void OnPress(bool isPressed)
