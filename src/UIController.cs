@@ -159,8 +159,7 @@ public class UIController : FiniteStateMachine<UIController.State> {
         _LoadBackgroundForWorld("JG_JapaneseGarden");
 
         //set up fade scrim script to control fading
-        GameObject scrimGo = goFadeScrim;
-        Scrim = scrimGo.GetComponent<ScreenScrim>();
+        Scrim = goFadeScrim.GetComponent<ScreenScrim>();
         Scrim.SetToClear();
 
         StopLoadingAnimation();
