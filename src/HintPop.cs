@@ -26,9 +26,9 @@ public sealed class HintPop : MonoBehaviour
 
     private void RefreshPowerUpsLabels()
     {
-        Inventory component = GameObject.Find("/Inventory").GetComponent<Inventory>();
-        this.PowerupBlueLabel.text = component.GetItemCount(TileId.StopTime).ToString();
-        this.PowerupRedLabel.text = component.GetItemCount(TileId.Dynamite).ToString();
+        Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
+        this.PowerupBlueLabel.text = inventory.GetItemCount(TileId.StopTime).ToString();
+        this.PowerupRedLabel.text = inventory.GetItemCount(TileId.Dynamite).ToString();
     }
 
     public void SetPopup()
@@ -48,8 +48,8 @@ public sealed class HintPop : MonoBehaviour
 
     private void ActionPowerupRed()
     {
-        Inventory component = GameObject.Find("/Inventory").GetComponent<Inventory>();
-        if (component.GetItemCount(TileId.Dynamite) > 0)
+        Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
+        if (inventory.GetItemCount(TileId.Dynamite) > 0)
         {
             GameController.GetInstance().GetPlayer().TriggerPowerup(TileId.Dynamite);
             UIController.GetInstance().UnloadHint();
@@ -62,8 +62,8 @@ public sealed class HintPop : MonoBehaviour
 
     private void ActionPowerupBlue()
     {
-        Inventory component = GameObject.Find("/Inventory").GetComponent<Inventory>();
-        if (component.GetItemCount(TileId.StopTime) > 0)
+        Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
+        if (inventory.GetItemCount(TileId.StopTime) > 0)
         {
             GameController.GetInstance().GetPlayer().TriggerPowerup(TileId.StopTime);
             UIController.GetInstance().UnloadHint();
