@@ -13,7 +13,7 @@ public sealed class TutorialGrab : TutorialOverlay
 	public TutorialDpadOverlay Dpad;
 
 	private const float	_delayTime = 30.0f;	// seconds
-	private bool _WaitingForDig;
+	private bool _waitingForDig;
 	private bool _waitingForGrab;
 	private bool _waitingForResult;
 	private float _delayFinish;
@@ -42,7 +42,7 @@ public sealed class TutorialGrab : TutorialOverlay
 		Slide.SetDirection(Vector2.zero);
 		Dpad.Hide();
 		Slide.Hide();
-		_WaitingForDig = false;
+		_waitingForDig = false;
 		_waitingForGrab = false;
 		_movedAway = false;
 	}
@@ -58,7 +58,7 @@ public sealed class TutorialGrab : TutorialOverlay
 			}
 			else if( step == 1 )
 			{
-				_WaitingForDig = true;
+				_waitingForDig = true;
 				_movedAway = false;
 				// The hint counts as done once the player's tile x passes this spot, so the spot
 				// is taken when the hint appears.
@@ -122,7 +122,7 @@ public sealed class TutorialGrab : TutorialOverlay
 
 	private void Update()
 	{
-		if( _WaitingForDig )
+		if( _waitingForDig )
 		{
 			TilePlayer player = GameController.GetInstance().GetPlayer();
 			
@@ -141,7 +141,7 @@ public sealed class TutorialGrab : TutorialOverlay
 				Instructions.gameObject.SetActive(false);
 				Dpad.Hide();
 				Slide.Hide();
-				_WaitingForDig = false;
+				_waitingForDig = false;
 			}
 			else if( Time.time > _delayFinish )
 			{
@@ -150,7 +150,7 @@ public sealed class TutorialGrab : TutorialOverlay
 				Instructions.gameObject.SetActive(false);
 				Dpad.Hide();
 				Slide.Hide();
-				_WaitingForDig = false;
+				_waitingForDig = false;
 			}
 		}
 		else if( _waitingForGrab )
