@@ -30,13 +30,13 @@ public sealed class TutorialTreasure : TutorialOverlay
 	
 	private bool TryHideTokenAtPosition(IntVector2 position)
 	{
-		TileSet test_set = GameController.GetInstance().GetTile(position);
-		if(test_set.staticTile is TileDirt)
+		TileSet tileSet = GameController.GetInstance().GetTile(position);
+		if(tileSet.staticTile is TileDirt)
 		{
 			bool hasToken = false;
-            for(int i = 0; i < test_set.dynamicTiles.Count; i++)
+            for(int i = 0; i < tileSet.dynamicTiles.Count; i++)
             {
-                TileDynamic dt = test_set.dynamicTiles[i];
+                TileDynamic dt = tileSet.dynamicTiles[i];
                 if( dt is TileToken ) {
 					hasToken = true;
 					break;
