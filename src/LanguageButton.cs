@@ -64,10 +64,10 @@ public sealed class LanguageButton : ButtonBase
 	private void SetLabelColor(Color color)
 	{
 		// This takes the first UILabel found below, which need not be Label.
-		var labels = this.transform.GetComponentInChildren<UILabel>();
-		if (labels != null)
+		var label = this.transform.GetComponentInChildren<UILabel>();
+		if (label != null)
         {
-            labels.effectColor = color;
+            label.effectColor = color;
         }
 	}
 
