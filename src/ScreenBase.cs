@@ -8,12 +8,11 @@ using System.Collections.Generic;
 /// </summary>
 public class ScreenBase : MonoBehaviour
 {
-	/// Main Controller
-	private static Controller mainController;
 	/// <summary>
-	/// mainController is static, so every screen's Awake overwrites the one reference that all
+	/// Main Controller. It is static, so every screen's Awake overwrites the one reference that all
 	/// screens share.
 	/// </summary>
+	private static Controller mainController;
 	private static Dictionary<string, int> gr;
 	#region Unity Functions
 	
