@@ -159,9 +159,9 @@ public sealed class scTwitter : MonoBehaviour
 
             int iReward = scVars.iIncentiveTwitter;
 
-            Inventory liInventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
-            liInventory.AddItem(TileId.Premium, iReward);
-            liInventory.SaveInventory();
+            Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
+            inventory.AddItem(TileId.Premium, iReward);
+            inventory.SaveInventory();
 
             UIRoot.Broadcast("OnTwitterLoginReward");
             UIRoot.Broadcast("OnUpdateInventory");
@@ -232,9 +232,9 @@ public sealed class scTwitter : MonoBehaviour
 
                 int iReward = scVars.iIncentiveFollow;
 
-                Inventory liInventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
-                liInventory.AddItem(TileId.Premium, iReward);
-                liInventory.SaveInventory();
+                Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
+                inventory.AddItem(TileId.Premium, iReward);
+                inventory.SaveInventory();
 
                 UIRoot.Broadcast("OnTwitterFollowReward");
                 UIRoot.Broadcast("OnUpdateInventory");
