@@ -252,16 +252,16 @@ public sealed class scTwitterPopup : MonoBehaviour
                 }
 
 
-                WWW liTextureSource = new WWW("file://" + sSnapshotFile);
+                WWW wwwSnapshot = new WWW("file://" + sSnapshotFile);
 
                 // Blocks the main thread until the local file is read; it is a small local file.
-                while (!liTextureSource.isDone)
+                while (!wwwSnapshot.isDone)
                 {
                 }
 
                 // Needs a Texture2D already set on the preview; it is overwritten in place.
-                liTextureSource.LoadImageIntoTexture((Texture2D)txPreview.mainTexture);
-                liTextureSource.Dispose();
+                wwwSnapshot.LoadImageIntoTexture((Texture2D)txPreview.mainTexture);
+                wwwSnapshot.Dispose();
 
 
                 goContainer.SetActive(true);
