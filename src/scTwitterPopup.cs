@@ -20,7 +20,7 @@ public sealed class scTwitterPopup : MonoBehaviour
     public GameObject goPanelLogout = null;
     public UIInput inMessageBox = null;
     public UILabel lbMsgCounter = null;
-    int iCurrentPanel = 0;
+    int iCurrentPanel = PanelOptions;
 
     bool bSnapShotStart = false;
     bool bSnapShotInProgress = false;
