@@ -485,14 +485,14 @@ public class scFacebook : MonoBehaviour {
 		if(null==sError){
 
 			//because my facebook doesn't have 9 friends with this game, this uses quite dirty way to add dummy friends
-			int FRIENDSNUM=obMyFriends.data.Count+1;
+			int iListSize=obMyFriends.data.Count+1;
 			// One slot is needed for the player. The array is padded to 10 entries so the
 			// leaderboard always has at least ten rows.
-			if(10>FRIENDSNUM){
-				FRIENDSNUM=10;
+			if(10>iListSize){
+				iListSize=10;
 			}
 
-			oFacebookLoadedFriends=new stFacebookFriend[FRIENDSNUM];
+			oFacebookLoadedFriends=new stFacebookFriend[iListSize];
 
 			int i;
 
