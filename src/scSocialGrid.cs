@@ -48,21 +48,21 @@ public sealed class scSocialGrid : MonoBehaviour
 	/// Each override is assigned only to the Twitter popup. A null argument leaves the existing
 	/// override in place.
 	/// </summary>
-	public void SocialPanelAddOverrides(GameObject goA, GameObject goB = null, GameObject goC = null)
+	public void SocialPanelAddOverrides(GameObject goOverride1, GameObject goOverride2 = null, GameObject goOverride3 = null)
 	{
-		if (null != goA)
+		if (null != goOverride1)
 		{
-			scPopupTwitter.goShowObjectOverride1 = goA;
+			scPopupTwitter.goShowObjectOverride1 = goOverride1;
 		}
 
-		if (null != goB)
+		if (null != goOverride2)
 		{
-			scPopupTwitter.goShowObjectOverride2 = goB;
+			scPopupTwitter.goShowObjectOverride2 = goOverride2;
 		}
 
-		if (null != goC)
+		if (null != goOverride3)
 		{
-			scPopupTwitter.goShowObjectOverride3 = goC;
+			scPopupTwitter.goShowObjectOverride3 = goOverride3;
 		}
 	}
 	
