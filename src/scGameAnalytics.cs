@@ -248,12 +248,12 @@ public static class scGameAnalytics
 		{
 			// The reported value is the level plus its world offset: level 5 in BoulderMountain
 			// gives 205. An unknown cave reports the bare level.
-			int fValue = Controller.GetInstance().GetLevel();
+			int iValue = Controller.GetInstance().GetLevel();
 			if (diWorldList.ContainsKey(Controller.GetInstance().GetCave()))
 			{
-				fValue += diWorldList[Controller.GetInstance().GetCave()];
+				iValue += diWorldList[Controller.GetInstance().GetCave()];
 			}
-			GameAnalyticsSDK.GameAnalytics.NewDesignEvent(sEvent,(float)fValue);
+			GameAnalyticsSDK.GameAnalytics.NewDesignEvent(sEvent,iValue);
 		}
 	}
 }
