@@ -135,8 +135,7 @@ public sealed class scParse : MonoBehaviour
 
             csv = null;
 
-			ParseQueryMyScores
-            ();
+			ParseQueryMyScores();
         }
     }
 	
