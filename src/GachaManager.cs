@@ -228,13 +228,13 @@ public class GachaManager : MonoBehaviour
                 // If it's not a charm, check if it's a power up...
             } else if ((prizes[i].type & MysteryBox.BoxAttribute.POWERUP) != 0) {
                 // The reward must name a TileId member, or Enum.Parse throws.
-                TileId tileId = (TileId)(int)Enum.Parse(typeof(TileId), prizes[i].reward);
+                TileId tileId = (TileId)Enum.Parse(typeof(TileId), prizes[i].reward);
 
 				inventory.AddItem ( tileId, 1);
                 // If it's not a power up, check if it's currency...
             }
             else if ((prizes[i].type & MysteryBox.BoxAttribute.CURRENCY) != 0) {
-                TileId tileId = (TileId)(int)Enum.Parse(typeof(TileId), prizes[i].reward);
+                TileId tileId = (TileId)Enum.Parse(typeof(TileId), prizes[i].reward);
 
                 inventory.AddItem( tileId, 1);
                 totalGoldEarned++;
@@ -341,7 +341,7 @@ public class GachaManager : MonoBehaviour
 					Inventory inventory = GameObject.Find ("/Inventory").GetComponent<Inventory> ();
 					for (int i = 0; i < consumableData.Count; ++i) {
 						MysteryBox.CharmInfo prizeData = GetInfo (consumableData[i].consumable);
-						TileId tileId = (TileId)(int)Enum.Parse(typeof(TileId), prizeData.reward);
+						TileId tileId = (TileId)Enum.Parse(typeof(TileId), prizeData.reward);
 						for (int j = 0; j < consumableData [i].amount; ++j) {
 							prizes.Add (prizeData);
 						}
@@ -353,7 +353,7 @@ public class GachaManager : MonoBehaviour
 					// Send currency rewards to inventory.
 					for (int i = 0; i < currencyData.Count; ++i) {
 						MysteryBox.CharmInfo prizeData = GetInfo (currencyData [i].currency);
-						TileId tileId = (TileId)(int)Enum.Parse (typeof(TileId), prizeData.reward);
+						TileId tileId = (TileId)Enum.Parse (typeof(TileId), prizeData.reward);
 						for (int j = 0; j < currencyData [i].amount; ++j) {
 							prizes.Add (prizeData);
 						}
