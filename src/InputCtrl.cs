@@ -399,14 +399,14 @@ public class InputCtrl : MonoBehaviour {
     {
         // After a focus or pause change, the next 12 button queries return false and axes are
         // reset. This keeps the input that brought the app back from triggering an action.
-        iIgnoreInputCounter = (int) (12.0f);
+        iIgnoreInputCounter = 12;
         Input.ResetInputAxes();
     }
 
     //! Application pause changed external from InControl (usually set in ApplicationPause/Focus)
     public static void BDApplicationPause(bool bPause)
     {
-        iIgnoreInputCounter = (int)(12.0f);
+        iIgnoreInputCounter = 12;
         Input.ResetInputAxes();
     }
 
