@@ -137,7 +137,7 @@ public class InputCtrl : MonoBehaviour {
     //! Returns axis value (e.g. movement).
     public static float GetAxis(string axisName)
     {
-        float iRet = 0.0f;
+        float fRet = 0.0f;
         // Returns 0 when input is disabled. The result is always -1, 0 or +1 except for the raw
         // mouse axes.
         if (_allowInput)
@@ -156,86 +156,86 @@ public class InputCtrl : MonoBehaviour {
                 // to 0.4 act as a dead zone.
                 if ( 0.4f < inputDevice.Direction.X)
                 {
-                    iRet = +1;
+                    fRet = +1;
                 }
                 if ( -0.4f > inputDevice.Direction.X)
                 {
-                    iRet = -1;
+                    fRet = -1;
                 }
                                 if ( 0.4f < scMoga.MogaStick0.x)
                                 {
-                                        iRet = +1;
+                                        fRet = +1;
                                 }
                                 if ( -0.4f > scMoga.MogaStick0.x)
                                 {
-                                        iRet = -1;
+                                        fRet = -1;
                                 }
                 if (Input.GetKey(KeyCode.A))
                 {
-                    iRet = -1;
+                    fRet = -1;
                 }
                 if (Input.GetKey(KeyCode.D))
                 {
-                    iRet = +1;
+                    fRet = +1;
                 }
                 if (Input.GetKey(KeyCode.LeftArrow))
                 {
-                    iRet = -1;
+                    fRet = -1;
                 }
                 if (Input.GetKey(KeyCode.RightArrow))
                 {
-                    iRet = +1;
+                    fRet = +1;
                 }
                                 if (0 > scMoga.MogaDpad.x)
                                 {
-                                        iRet = -1;
+                                        fRet = -1;
                                 }
                                 if (0 < scMoga.MogaDpad.x)
                                 {
-                                        iRet = +1;
+                                        fRet = +1;
                                 }
             }
             else if ("Vertical" == axisName)
             {
                 if ( 0.4f < inputDevice.Direction.Y)
                 {
-                    iRet = +1;
+                    fRet = +1;
                 }
                 if ( -0.4f > inputDevice.Direction.Y)
                 {
-                    iRet = -1;
+                    fRet = -1;
                 }
                                 if ( 0.4f < scMoga.MogaStick0.y)
                                 {
-                                        iRet = +1;
+                                        fRet = +1;
                                 }
                                 if ( -0.4f > scMoga.MogaStick0.y)
                                 {
-                                        iRet = -1;
+                                        fRet = -1;
                                 }
                 if (Input.GetKey(KeyCode.W))
                 {
-                    iRet = +1;
+                    fRet = +1;
                 }
                 if (Input.GetKey(KeyCode.S))
                 {
-                    iRet = -1;
+                    fRet = -1;
                 }
                 if (Input.GetKey(KeyCode.UpArrow))
                 {
-                    iRet = +1;
+                    fRet = +1;
                 }
                 if (Input.GetKey(KeyCode.DownArrow))
                 {
-                    iRet = -1;
+                    fRet = -1;
                 }
                                 if (0 > scMoga.MogaDpad.y)
                                 {
-                                        iRet = -1;
+                                        fRet = -1;
                                 }
                                 if (0 < scMoga.MogaDpad.y)
                                 {
-                                        iRet = +1;
+                                        fRet = +1;
                                 }
             }
             else if ("GrabX" == axisName)
@@ -243,49 +243,49 @@ public class InputCtrl : MonoBehaviour {
                 // The grab axes use only the right sticks, with no keyboard fallback.
                 if ( 0.4f < inputDevice.RightStick.X)
                 {
-                    iRet = +1;
+                    fRet = +1;
                 }
                 if ( -0.4f > inputDevice.RightStick.X)
                 {
-                    iRet = -1;
+                    fRet = -1;
                 }
                                 if ( 0.4f < scMoga.MogaStick1.x)
                                 {
-                                        iRet = +1;
+                                        fRet = +1;
                                 }
                                 if ( -0.4f > scMoga.MogaStick1.x)
                                 {
-                                        iRet = -1;
+                                        fRet = -1;
                                 }
             }
             else if ("GrabY" == axisName)
             {
                 if ( 0.4f < inputDevice.RightStick.Y)
                 {
-                    iRet = +1;
+                    fRet = +1;
                 }
                 if ( -0.4f > inputDevice.RightStick.Y)
                 {
-                    iRet = -1;
+                    fRet = -1;
                 }
                                 if ( 0.4f < scMoga.MogaStick1.y)
                                 {
-                                        iRet = +1;
+                                        fRet = +1;
                                 }
                                 if ( -0.4f > scMoga.MogaStick1.y)
                                 {
-                                        iRet = -1;
+                                        fRet = -1;
                                 }
             }
             else if ("Mouse X" == axisName ||
                      "Mouse Y" == axisName)
             {
                 // Passes the Unity mouse axis through unclamped.
-                iRet = Input.GetAxis(axisName);  
+                fRet = Input.GetAxis(axisName);  
             }
         }
 
-        return iRet;
+        return fRet;
     }
 
     //! Returns boolean value (e.g. button pressed/released? for discrete events).
