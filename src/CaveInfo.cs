@@ -37,8 +37,7 @@ public sealed class CaveInfo
 
     public static CaveInfo Load(string file)
     {
-        CaveInfo CaveList = ResourceManager.DeserializeFromTextFile<CaveInfo>(file + ".txt");
-        return CaveList;
+        return ResourceManager.DeserializeFromTextFile<CaveInfo>(file + ".txt");
     }
 
     public static bool IsUnlockedByDefault(int attr)

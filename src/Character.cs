@@ -89,7 +89,6 @@ public sealed class Character
 
     public static Character Load()
     {
-        Character characterList = ResourceManager.DeserializeFromTextFile<Character>("Game/Character.txt");
-        return characterList;
+        return ResourceManager.DeserializeFromTextFile<Character>("Game/Character.txt");
     }
 }

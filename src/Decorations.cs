@@ -12,7 +12,6 @@ public sealed class Decorations
     public static Decorations Load()
     {
 		string file = "Game/Decorations.txt";
-		Decorations DecorationsRef = ResourceManager.DeserializeFromTextFile<Decorations>(file);
-        return DecorationsRef;
+		return ResourceManager.DeserializeFromTextFile<Decorations>(file);
     }
 }
