@@ -27,9 +27,9 @@ public sealed class ResourceManager
 		if (reader == null) 
 		{
 			// Returns null when neither source has the file; callers must check.
-			TextAsset stats = Resources.Load( filePath.Remove(filePath.LastIndexOf('.')), typeof(TextAsset)) as TextAsset;
-			if ( null != stats ) 
-				reader = new StringReader(stats.text);
+			TextAsset asset = Resources.Load( filePath.Remove(filePath.LastIndexOf('.')), typeof(TextAsset)) as TextAsset;
+			if ( null != asset ) 
+				reader = new StringReader(asset.text);
 		}
 		
 		return reader;
@@ -40,16 +40,16 @@ public sealed class ResourceManager
 		StreamWriter writer = null;
 		
 		// Creates the directory on first save so CreateText does not fail on a fresh install.
-		FileInfo t = new FileInfo( _resourcesPath + filePath );
-		if (t.Exists) 
+		FileInfo file = new FileInfo( _resourcesPath + filePath );
+		if (file.Exists) 
 		{
 			// Passing false truncates, so the old content is replaced rather than appended to.
 			writer = new StreamWriter( _resourcesPath + filePath, false );
 		} 
 		else 
 		{
-			t.Directory.Create();
-			writer = t.CreateText();
+			file.Directory.Create();
+			writer = file.CreateText();
 		}
 		return writer;
 	}
