@@ -7,27 +7,27 @@ public sealed class LoadResolution : MonoBehaviour
 
     void Start()
     {
-        UITexture uIt = base.GetComponent<UITexture>();
-        if (uIt != null)
+        UITexture uiTexture = base.GetComponent<UITexture>();
+        if (uiTexture != null)
         {
             // With Path "Bg/" and Filename "sky", this loads "Bg/UD/sky" from Resources. If
             // nothing is found, the existing texture stays.
             string sTarget = this.Path + "UD/" + this.Filename;
-            Texture2D ttexture = (Texture2D)UnityEngine.Resources.Load(sTarget, typeof(Texture2D));
-            if (ttexture != null)
+            Texture2D texture = (Texture2D)UnityEngine.Resources.Load(sTarget, typeof(Texture2D));
+            if (texture != null)
             {
-                uIt.mainTexture = ttexture;
+                uiTexture.mainTexture = texture;
             }
         }
     }
 
     void OnDestroy()
     {
-        UITexture uIt = base.GetComponent<UITexture>();
-        if (uIt != null)
+        UITexture uiTexture = base.GetComponent<UITexture>();
+        if (uiTexture != null)
         {
             // Drops the texture reference when the object is destroyed.
-            uIt.mainTexture = null;
+            uiTexture.mainTexture = null;
         }
     }
 }
