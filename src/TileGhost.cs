@@ -57,8 +57,8 @@ public sealed class TileGhost : TileEnemy
 	
 	TileSet GetTilesAtHeading( EnemyMovement.Heading heading )
 	{
-		IntVector2 oldPostion = tileGridPosition + EnemyMovement.GetVectorForHeading( heading ); 
-		return controller.GetTile( oldPostion );
+		IntVector2 position = tileGridPosition + EnemyMovement.GetVectorForHeading( heading ); 
+		return controller.GetTile( position );
 	}
 		
 	/// <summary>
@@ -104,11 +104,11 @@ public sealed class TileGhost : TileEnemy
 				
 				// The diagonal tile between the turn and the current heading; both must be open to
 				// leave the wall and hunt again, or the ghost would peel off at the corner.
-				IntVector2 vectCost = EnemyMovement.GetVectorForHeading(lookingHeading) - EnemyMovement.GetVectorForHeading(CurHeading);
+				IntVector2 diagonal = EnemyMovement.GetVectorForHeading(lookingHeading) - EnemyMovement.GetVectorForHeading(CurHeading);
 				
-				TileSet newTile = controller.GetTile(vectCost + tileGridPosition);
+				TileSet diagonalTile = controller.GetTile(diagonal + tileGridPosition);
 				
-				if (CheckIfSelfCanMoveToTileSet(forwardTile) && CheckIfSelfCanMoveToTileSet(newTile))
+				if (CheckIfSelfCanMoveToTileSet(forwardTile) && CheckIfSelfCanMoveToTileSet(diagonalTile))
 				{
 					_MoveBehaviour = MoveBehaviour.WallHunt;
 					return lookingHeading;
