@@ -258,7 +258,7 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 		BubbleManager.GetInstance().CreateTokenBubble(pos);
 	}
 	
-	public void OnCollectDiamond(TileDiamond t)
+	public void OnCollectDiamond(TileDiamond diamond)
 	{
 		// A gap over one second between pickups resets the combo.
 		if(Time.time - _lastCollectionTime > 1.0f)
@@ -271,8 +271,8 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 		int multiplier = (int)controller.ScoreMultiplier;
 		// Example: 100 points, excitement 2, _comboMult 1, multiplier 2 gives (100 + 200) * 2 =
 		// 600.
-		int score = (t.GetPoints() + (int)(CollectionExcitement*100.0f*_comboMult))*multiplier;
-		CreateScoreBubble(t.GetPoints()*multiplier, t.transform.position, (int)(CollectionExcitement*100.0f*multiplier * _comboMult), CollectSoundClips.Length, multiplier);
+		int score = (diamond.GetPoints() + (int)(CollectionExcitement*100.0f*_comboMult))*multiplier;
+		CreateScoreBubble(diamond.GetPoints()*multiplier, diamond.transform.position, (int)(CollectionExcitement*100.0f*multiplier * _comboMult), CollectSoundClips.Length, multiplier);
 		controller.IncrementScore(score);
 		controller.IncrementDiamonds(1);
 		
@@ -948,16 +948,16 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 			{
 				fCheckForBlockedTimer = 1.0f;
 				
-				bool flag = false;
+				bool canMove = false;
 				
 				// Any open direction stops the check; only when all four are blocked does the hint
 				// appear.
-				flag = flag || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.right));
-				flag = flag || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.left));
-				flag = flag || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.up));
-				flag = flag || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.down));
+				canMove = canMove || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.right));
+				canMove = canMove || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.left));
+				canMove = canMove || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.up));
+				canMove = canMove || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.down));
 				
-				if(!flag)
+				if(!canMove)
 				{
 					_shownHint = true;
 					UIController.GetInstance().LoadHint();
