@@ -41,11 +41,11 @@ public sealed class TilePlayer : TileDynamic
 	
 	private int CollectionExcitement = 0;
 	
-	private float _dragSpeed = 0.2f;
+	private float _dragSpeed = SlideDragSpeed;
 	private float _lastCollectionTime;
 	
-	private float touchDeadzoneWhileMoving			= 0.2f;
-	private float touchDeadzone						= 0.01f;
+	private float touchDeadzoneWhileMoving			= SlideDeadzoneWhileMoving;
+	private float touchDeadzone						= SlideDeadzone;
 	
 	public float touchControlScreenSize				= 0.13f;
 	public float touchThumbDelta					= 0.02f;
