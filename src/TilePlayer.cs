@@ -337,8 +337,8 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
             // All three thresholds are fractions of the shorter screen side in pixels; e.g. with a
             // 1080 px short side and touchControlScreenSize 0.02, deadzone is 21.6 px.
             float deadzone 			= touchControlScreenSize * Mathf.Min(Screen.width, Screen.height);
-			float deadzoneMoving 	= touchDeadzone * Mathf.Min(Screen.width, Screen.height);
-			float deadzoneStatic	= touchDeadzoneWhileMoving * Mathf.Min(Screen.width, Screen.height);
+			float deadzoneStatic 	= touchDeadzone * Mathf.Min(Screen.width, Screen.height);
+			float deadzoneMoving	= touchDeadzoneWhileMoving * Mathf.Min(Screen.width, Screen.height);
 			
 
 			Vector2 dir2			= currPosition - _touchStart;
@@ -353,7 +353,7 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 				dir2 = (currPosition) - _touchStart;
 			}
 			
-			if(dir2.sqrMagnitude < deadzoneMoving*deadzoneMoving)
+			if(dir2.sqrMagnitude < deadzoneStatic*deadzoneStatic)
 			{
 				dir2 = Vector2.zero;
 			}
@@ -368,21 +368,21 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 			// if we are moving vertically but trying to go horizontal, ignore input
 			else if(Mathf.Abs(_touchDirection.x) > 0.0f)
 			{
-				if(Mathf.Abs(dir.y) > deadzoneStatic)
+				if(Mathf.Abs(dir.y) > deadzoneMoving)
 				{
 					dir = Vector2.up*Mathf.Sign(dir.y);
 					// Switching axis re-anchors the touch half a deadzone band behind the finger,
 					// so the new direction holds without a fresh swipe.
-					_touchStart = currPosition - dir*(deadzone-deadzoneMoving)/2.0f;
+					_touchStart = currPosition - dir*(deadzone-deadzoneStatic)/2.0f;
 				}
 			}
 			// moving horizontally but trying to go vertical : ignore
 			else if(Mathf.Abs(_touchDirection.y) > 0.0f)
 			{
-				if(Mathf.Abs(dir.x) > deadzoneStatic)
+				if(Mathf.Abs(dir.x) > deadzoneMoving)
 				{
 					dir = Vector2.right*Mathf.Sign(dir.x);
-					_touchStart = currPosition - dir*(deadzone-deadzoneMoving)/2.0f;
+					_touchStart = currPosition - dir*(deadzone-deadzoneStatic)/2.0f;
 				}
 			}
 			
