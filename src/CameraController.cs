@@ -103,11 +103,11 @@ public class CameraController : MonoBehaviour
     /// </summary>
     float GetIdealZ()
     {
-        float a = camera.fieldOfView * Mathf.PI / 180 * .5f;
-        float idealZ = (viewsizeY * .5f / Mathf.Tan(a));
-        idealZ -= 0.5f;// force MAX level to match max expansion 16 in each dir
-        float zzoom = _minZ + (idealZ - _minZ) * _zoomLevel;
-        return zzoom * -1;
+        float halfFov = camera.fieldOfView * Mathf.PI / 180 * .5f;
+        float fitZ = (viewsizeY * .5f / Mathf.Tan(halfFov));
+        fitZ -= 0.5f;// force MAX level to match max expansion 16 in each dir
+        float zoomedZ = _minZ + (fitZ - _minZ) * _zoomLevel;
+        return zoomedZ * -1;
     }
 
     public void StartPan(PanTarget target, bool animate = false)
