@@ -183,8 +183,7 @@ public class CameraController : MonoBehaviour
         position.x = Mathf.Clamp(position.x, mapLeftBoundary, mapRightBoundary);
         position.y = Mathf.Clamp(position.y, mapBottomBoundary, mapTopBoundary);
         idealZ = GetIdealZ();
-        Vector3 toReturn = new Vector3(position.x, position.y, idealZ);
-        return toReturn;
+        return new Vector3(position.x, position.y, idealZ);
     }
 
 	void Update() 
