@@ -208,8 +208,7 @@ public class Controller : MonoBehaviour {
 
     public void LoadLevel( int level )
     {
-        string name = GetLevelFlow().GetLevelName(level);
-        LoadLevel( name );
+        LoadLevel( GetLevelFlow().GetLevelName(level) );
     }
 
     public void RestartLevel()
