@@ -41,11 +41,11 @@ public sealed class TilePlayer : TileDynamic
 	
 	private int CollectionExcitement = 0;
 	
-	private float _dragSpeed = 0.2f;
+	private float _dragSpeed = SlideDragSpeed;
 	private float _lastCollectionTime;
 	
-	private float touchDeadzoneWhileMoving			= 0.2f;
-	private float touchDeadzone						= 0.01f;
+	private float touchDeadzoneWhileMoving			= SlideDeadzoneWhileMoving;
+	private float touchDeadzone						= SlideDeadzone;
 	
 	public float touchControlScreenSize				= 0.13f;
 	public float touchThumbDelta					= 0.02f;
@@ -258,7 +258,7 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 		BubbleManager.GetInstance().CreateTokenBubble(pos);
 	}
 	
-	public void OnCollectDiamond(TileDiamond t)
+	public void OnCollectDiamond(TileDiamond diamond)
 	{
 		// A gap over one second between pickups resets the combo.
 		if(Time.time - _lastCollectionTime > 1.0f)
@@ -271,8 +271,8 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 		int multiplier = (int)controller.ScoreMultiplier;
 		// Example: 100 points, excitement 2, _comboMult 1, multiplier 2 gives (100 + 200) * 2 =
 		// 600.
-		int score = (t.GetPoints() + (int)(CollectionExcitement*100.0f*_comboMult))*multiplier;
-		CreateScoreBubble(t.GetPoints()*multiplier, t.transform.position, (int)(CollectionExcitement*100.0f*multiplier * _comboMult), CollectSoundClips.Length, multiplier);
+		int score = (diamond.GetPoints() + (int)(CollectionExcitement*100.0f*_comboMult))*multiplier;
+		CreateScoreBubble(diamond.GetPoints()*multiplier, diamond.transform.position, (int)(CollectionExcitement*100.0f*multiplier * _comboMult), CollectSoundClips.Length, multiplier);
 		controller.IncrementScore(score);
 		controller.IncrementDiamonds(1);
 		
@@ -337,8 +337,8 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
             // All three thresholds are fractions of the shorter screen side in pixels; e.g. with a
             // 1080 px short side and touchControlScreenSize 0.02, deadzone is 21.6 px.
             float deadzone 			= touchControlScreenSize * Mathf.Min(Screen.width, Screen.height);
-			float deadzoneMoving 	= touchDeadzone * Mathf.Min(Screen.width, Screen.height);
-			float deadzoneStatic	= touchDeadzoneWhileMoving * Mathf.Min(Screen.width, Screen.height);
+			float deadzoneStatic 	= touchDeadzone * Mathf.Min(Screen.width, Screen.height);
+			float deadzoneMoving	= touchDeadzoneWhileMoving * Mathf.Min(Screen.width, Screen.height);
 			
 
 			Vector2 dir2			= currPosition - _touchStart;
@@ -353,7 +353,7 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 				dir2 = (currPosition) - _touchStart;
 			}
 			
-			if(dir2.sqrMagnitude < deadzoneMoving*deadzoneMoving)
+			if(dir2.sqrMagnitude < deadzoneStatic*deadzoneStatic)
 			{
 				dir2 = Vector2.zero;
 			}
@@ -368,21 +368,21 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 			// if we are moving vertically but trying to go horizontal, ignore input
 			else if(Mathf.Abs(_touchDirection.x) > 0.0f)
 			{
-				if(Mathf.Abs(dir.y) > deadzoneStatic)
+				if(Mathf.Abs(dir.y) > deadzoneMoving)
 				{
 					dir = Vector2.up*Mathf.Sign(dir.y);
 					// Switching axis re-anchors the touch half a deadzone band behind the finger,
 					// so the new direction holds without a fresh swipe.
-					_touchStart = currPosition - dir*(deadzone-deadzoneMoving)/2.0f;
+					_touchStart = currPosition - dir*(deadzone-deadzoneStatic)/2.0f;
 				}
 			}
 			// moving horizontally but trying to go vertical : ignore
 			else if(Mathf.Abs(_touchDirection.y) > 0.0f)
 			{
-				if(Mathf.Abs(dir.x) > deadzoneStatic)
+				if(Mathf.Abs(dir.x) > deadzoneMoving)
 				{
 					dir = Vector2.right*Mathf.Sign(dir.x);
-					_touchStart = currPosition - dir*(deadzone-deadzoneMoving)/2.0f;
+					_touchStart = currPosition - dir*(deadzone-deadzoneStatic)/2.0f;
 				}
 			}
 			
@@ -948,16 +948,16 @@ public void CreateScoreBubble(int score, Vector3 pos, int bonus, int maxBonus, i
 			{
 				fCheckForBlockedTimer = 1.0f;
 				
-				bool flag = false;
+				bool canMove = false;
 				
 				// Any open direction stops the check; only when all four are blocked does the hint
 				// appear.
-				flag = flag || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.right));
-				flag = flag || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.left));
-				flag = flag || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.up));
-				flag = flag || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.down));
+				canMove = canMove || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.right));
+				canMove = canMove || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.left));
+				canMove = canMove || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.up));
+				canMove = canMove || CheckIfSelfCanMoveToPosition(controller.GetDestinationForDirection(this, IntVector2.down));
 				
-				if(!flag)
+				if(!canMove)
 				{
 					_shownHint = true;
 					UIController.GetInstance().LoadHint();
