@@ -30,10 +30,10 @@ public sealed class EventContinue : ScreenBase
     public void SetCauseOfDeath( bool died )
     {
         isOutOfEnergy = false;
-        for ( int iDeadlyThing = 0 ; iDeadlyThing < disableOnEnergy.Length; ++iDeadlyThing )
+        for ( int iObject = 0 ; iObject < disableOnEnergy.Length; ++iObject )
         {            
-            if ( disableOnEnergy[iDeadlyThing] != null)
-                disableOnEnergy[iDeadlyThing].SetActive(true);
+            if ( disableOnEnergy[iObject] != null)
+                disableOnEnergy[iObject].SetActive(true);
         }
 
         Title.text = Localization.Get("STR_CONTINUE_OUT_OF_TIME");
@@ -50,10 +50,10 @@ public sealed class EventContinue : ScreenBase
         Title.text = Localization.Get("STR_PLAY_NOW");
         isOutOfEnergy = true;
 
-        for ( int iDeadlyThing = 0 ; iDeadlyThing < disableOnEnergy.Length; ++iDeadlyThing )
+        for ( int iObject = 0 ; iObject < disableOnEnergy.Length; ++iObject )
         {            
-            if ( disableOnEnergy[iDeadlyThing] != null )
-                disableOnEnergy[iDeadlyThing].SetActive(false);
+            if ( disableOnEnergy[iObject] != null )
+                disableOnEnergy[iObject].SetActive(false);
         }
 
         Inventory inventory = GameObject.Find("/Inventory").GetComponent<Inventory>();
