@@ -86,7 +86,7 @@ public sealed class EventContinue : ScreenBase
         {
             // Gold and energy are changed and saved before the broadcast, so OnUpdateInventory
             // listeners read the new counts.
-            inventory.ConsumeItem( TileId.Premium, EventManager.GetInstance().Event.refillGoldRequired );
+            inventory.ConsumeItem( TileId.Premium, nGoldRequired );
             inventory.RefillEnergy();
             inventory.SaveInventory();
             UIRoot.Broadcast( "OnUpdateInventory" );
