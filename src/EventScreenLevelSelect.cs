@@ -458,7 +458,7 @@ public sealed class EventScreenLevelSelect : ScreenBase, IScreenLevelSelect
         // before has stars. Stars [3,0,0] leaves 0 and 1 open and 2 locked.
         bool bLockPanel = 0 == i ? false : (0 >= GetNumStars(i) && 0 >= GetNumStars(i-1));
         
-        panel.SetLevel(i, GetNumStars(i), 0 == i ? false : (0 >= GetNumStars(i) && 0 >= GetNumStars(i-1)), false );
+        panel.SetLevel(i, GetNumStars(i), bLockPanel, false );
         return bLockPanel;
     }
 
