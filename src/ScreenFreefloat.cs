@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shown after a run: displays the results and lets the player pan the camera over the level.
+/// The spyglass view during a level: shows the level's score, diamonds, time and stars so far and
+/// lets the player pan the camera over the level; back or OK returns to play.
 /// </summary>
 public sealed class ScreenFreefloat : ScreenBase 
 {
@@ -49,7 +50,7 @@ public sealed class ScreenFreefloat : ScreenBase
         // ActionBack leaves it on.
         GameObject.Find("/PIV/TitleRoot/Main Camera").GetComponent<CameraController>().SetSpyglassVignette(true);
         
-        lbBonusText.text = string.Format(Localization.Get("STR_MISC_EXTRATIME"), 10);
+        lbBonusText.text = string.Format(Localization.Get("STR_MISC_EXTRATIME"), Spyglass.ExtraTime);
         
         goBonusMessage.SetActive(true);
         twBonusTweenScale.ResetToBeginning();
