@@ -375,7 +375,7 @@ public sealed class ScreenGacha : ScreenBase
 		// count keeps the generic text with an empty rarity key.
 		switch(prizes.Length)
 		{
-		case 1:
+		case GachaManager.COMMON_PAYOUT:
 			gotText = "STR_YOU_WON_A"; 
 
 			MysteryBox.CharmInfo cur = prizes[0];
@@ -415,13 +415,13 @@ public sealed class ScreenGacha : ScreenBase
 				}
 			}
 			break;
-		case 2:
+		case GachaManager.SPECIAL_PAYOUT:
 			rarityKey = "STR_LOOT_RARE";
 			break;
-		case 3:
+		case GachaManager.RARE_PAYOUT:
 			rarityKey = "STR_LOOT_ULTRA_RARE";
 			break;
-		case 10:
+		case GachaManager.LEGENDARY_PAYOUT:
 			rarityKey = "STR_LOOT_LEGENDARY";
 			break;
 		default:
@@ -442,19 +442,19 @@ public sealed class ScreenGacha : ScreenBase
 		// null check.
 		switch(prizes.Length)
 		{
-		case 1:
+		case GachaManager.COMMON_PAYOUT:
 			prizeTexture = Prizes_Common;
 			Container_Common.gameObject.SetActive(true);
 			break;
-		case 2:
+		case GachaManager.SPECIAL_PAYOUT:
 			prizeTexture = Prizes_Special;
 			Container_Special.gameObject.SetActive(true);
 			break;
-		case 3:
+		case GachaManager.RARE_PAYOUT:
 			prizeTexture = Prizes_Rare;
 			Container_Rare.gameObject.SetActive(true);
 			break;
-		case 10:
+		case GachaManager.LEGENDARY_PAYOUT:
 			prizeTexture = Prizes_Legendary;
 			Container_Legendary.gameObject.SetActive(true);
 			break;
