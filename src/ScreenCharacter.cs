@@ -289,9 +289,8 @@ public sealed class ScreenCharacter : ScreenBase
         }
         else
         {
-            bool islocked = _isLocked;
             // The locked branch leaves ButtonLabel as it was.
-            if(islocked)
+            if(_isLocked)
             {
                 SelectButton.SetType(ButtonPopup.ButtonType.BLACK);           
                 LockSprite.enabled = true;
@@ -358,7 +357,7 @@ public sealed class ScreenCharacter : ScreenBase
             // A locked character is drawn with the blackout material.
             if (_isLocked)
             {
-            	SkinnedMeshRenderer smrMesh = FindShader(CharacterModel.transform);
+            	SkinnedMeshRenderer smrMesh = FindSkinnedMesh(CharacterModel.transform);
 				smrMesh.material = mtBlackout;
             }
 
@@ -439,7 +438,7 @@ public sealed class ScreenCharacter : ScreenBase
     /// Depth-first search for the first SkinnedMeshRenderer; children whose names contain "env_"
     /// are skipped, and a null result is possible.
     /// </summary>
-    private SkinnedMeshRenderer FindShader(Transform trObject)
+    private SkinnedMeshRenderer FindSkinnedMesh(Transform trObject)
     {
         SkinnedMeshRenderer smrMesh = null;
         
@@ -453,7 +452,7 @@ public sealed class ScreenCharacter : ScreenBase
 		    {
 		        if (0 > trObject.GetChild(i).name.IndexOf("env_"))
 		        {
-		            smrMesh = FindShader(trObject.GetChild(i));
+		            smrMesh = FindSkinnedMesh(trObject.GetChild(i));
 		                
         		    if (null != smrMesh)
         		        break;
@@ -508,7 +507,7 @@ public sealed class ScreenCharacter : ScreenBase
        
         // Maps the index onto 0..1, for example index 2 of 5 panels gives 0.5; a single panel
         // divides by zero.
-        float newVal = (1 / (float)(_panels.Length - 1)) * (float)_curIndex;
+        float newVal = (1 / (float)(_panels.Length - 1)) * _curIndex;
 		// Clamped to 0.05..0.95, the same thresholds UpdateScrollButtons uses to hide the arrows.
 		if(0.05f > newVal)
 		{
@@ -548,8 +547,7 @@ public sealed class ScreenCharacter : ScreenBase
     
     public void ActionSelectCharacter()
     {
-        bool locked = _isLocked;
-        if(!locked)
+        if(!_isLocked)
         {        
            scGameAnalytics.GAnaEventWithValue("hero:switch:screen", _curIndex);
            
