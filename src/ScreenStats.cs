@@ -21,7 +21,7 @@ public sealed class ScreenStats : ScreenBase
 
     void PopulateCharms()
     {
-        GameObject lbPrefab = (GameObject)Resources.Load("UI/Prefabs/Stat Container", typeof(GameObject));
+        GameObject goPrefab = (GameObject)Resources.Load("UI/Prefabs/Stat Container", typeof(GameObject));
         CharmInfo[] charms = GachaManager.GetInstance().GetCharms();
 
         // Sized to all charms, but only the first j slots are filled, so entries past j stay null.
@@ -52,8 +52,8 @@ public sealed class ScreenStats : ScreenBase
 
             if (add)
             {
-                _panels[j] = NGUITools.AddChild(Grid.gameObject, lbPrefab);
-                StatContainer sc = _panels[j].GetComponent<StatContainer>() as StatContainer;
+                _panels[j] = NGUITools.AddChild(Grid.gameObject, goPrefab);
+                StatContainer sc = _panels[j].GetComponent<StatContainer>();
                 // j is the index among the listed charms, not the position in the charm list.
                 sc.SetCollection(j, charms[i].reward);
                 j++;
