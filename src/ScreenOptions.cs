@@ -500,7 +500,7 @@ public sealed class ScreenOptions : ScreenBase
 				GameObject.Find("/Social").GetComponent<scAmazon>().Logout();
 			}
 			
-			string palvu = PlayerPrefs.GetString("PsAB");
+			string sABTesting = PlayerPrefs.GetString("PsAB");
 			
 			bool bIsPromo = PlayerPrefs.HasKey("ISPD");
 						
@@ -527,7 +527,7 @@ public sealed class ScreenOptions : ScreenBase
 			
 			// Set after the wipe so it is present on every reset profile.
 			PlayerPrefs.SetInt("TELM",1);
-			PlayerPrefs.SetString("PsAB", palvu);
+			PlayerPrefs.SetString("PsAB", sABTesting);
 			
 			Dictionary<string, object> metadata = new Dictionary<string, object>();
 			metadata.Add("tags", new List<string>());
