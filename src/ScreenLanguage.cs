@@ -75,8 +75,7 @@ public sealed class ScreenLanguage : ScreenBase
      int activeCounter = 0;
      for (int i=0; i<_children.Length; i++)
      {
-       bool hasIt = _availability[i]; 
-       if (hasIt)
+       if (_availability[i])
        {
           _children[i] = NGUITools.AddChild(Grid.gameObject, _prefab);
           LanguageButton b = _children[i].GetComponent<LanguageButton>();
