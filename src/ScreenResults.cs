@@ -352,8 +352,8 @@ public sealed class ScreenResults : ScreenBase
             // Gives the count-up a length of about two seconds. For example, a score of 2000 gives
             // 100, so the increment is 10 × 100 = 1000 points per second. A score under 20 casts
             // to 0, so the floor of 1 below applies.
-            float iPercent = (scoreTarget / 20.0f);
-            this.scoreIncrement = scoreIncrement * (int)iPercent;
+            float fPercent = (scoreTarget / 20.0f);
+            this.scoreIncrement = scoreIncrement * (int)fPercent;
 
             if (this.scoreIncrement < 1)
             {
