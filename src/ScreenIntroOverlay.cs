@@ -37,7 +37,7 @@ public sealed class ScreenIntroOverlay : MonoBehaviour
 	//******************************************************************************************************************
 	// API
 	//******************************************************************************************************************
-	public void Init(Level clLevel, UIController scGameController, int iStars, int iScore)
+	public void Init(Level clLevel, UIController scUIController, int iStars, int iScore)
 	{
 		// Title, longname and subtext.
 		enabled = true;
