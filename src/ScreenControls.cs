@@ -147,10 +147,10 @@ public sealed class ScreenControls : ScreenBase
     /// </summary>
     void ActionHide(GameObject source)
     {
-        bool  bLocation = GetController().GetGameController().VirtualControlVisible;
-        GetController().GetGameController().VirtualControlVisible = !bLocation;
+        bool  bVisible = GetController().GetGameController().VirtualControlVisible;
+        GetController().GetGameController().VirtualControlVisible = !bVisible;
 
-        if(!bLocation)
+        if(!bVisible)
         {
             scGameAnalytics.GAnaEventWithTimeElapsed("opt:ctrl:hide:off");
         }
