@@ -278,7 +278,7 @@ public sealed class scParse : MonoBehaviour
 		if (scNetConnetced.GetState())
 		{
 			// Only the Priority column and the current-language column are fetched.
-			ParseQuery<ParseObject> oQuery = ParseObject.GetQuery("notify").WhereLessThanOrEqualTo("Priority", 1001);
+			ParseQuery<ParseObject> oQuery = ParseObject.GetQuery("notify").WhereContainedIn("Priority", new int[] { 0, 1, 2, 3, 4, 1000, 1001 });
 			oQuery.Select("Priority");
 			oQuery.Select("Lang" + (Localization.language));
 			
@@ -297,8 +297,8 @@ public sealed class scParse : MonoBehaviour
                 {
                     int iIndex  = o.Get<int>("Priority");
 					
-					// Priorities 1001 and 1000 carry the title and the subtitle. Any other value
-					// is used directly as an index into scVars.sNotify.
+					// Priorities 1001 and 1000 carry the title and the subtitle. The others (0-4)
+					// are used directly as an index into scVars.sNotify.
 					if (1001 == iIndex)
 					{
 						scVars.sNotifyTitle = o.Get<string>("Lang" + (Localization.language));

@@ -60,7 +60,7 @@ public class ServiceTests : IDisposable
         Settings.Set("GAME_ONLINE", "1");
         Table("tune", Tune("A", 40) + "," + Tune("B", 40));
         Table("shop", "{'version':'andfreeA','data':'id,price\\nGold_10,0.99'},{'version':'andfreeB','data':'id,price\\nGold_10,0.99'}");
-        Table("notify", "{'Priority':0,'LangEnglish':'Your diamonds miss you!'},{'Priority':1001,'LangEnglish':'Dig time'},{'Priority':1000,'LangEnglish':'Back to the mine'}");
+        Table("notify", "{'Priority':0,'LangEnglish':'Your diamonds miss you!'},{'Priority':7,'LangEnglish':'No reminder'},{'Priority':1001,'LangEnglish':'Dig time'},{'Priority':1000,'LangEnglish':'Back to the mine'}");
         Table("promo", "{'objectId':'p1','deploy':'andfreeA','image':{'__type':'File','name':'promo.png'},'LangEnglish':'Spring sale|Twice the gold|New caves|Free spins|More diggers|And more',"
             + "'Sprite':'','SpritePosX':0,'SpritePosY':0},{'objectId':'p1','deploy':'andfreeB','image':{'__type':'File','name':'promo.png'},"
             + "'LangEnglish':'Spring sale|Twice the gold|New caves|Free spins|More diggers|And more','Sprite':'','SpritePosX':0,'SpritePosY':0}");
